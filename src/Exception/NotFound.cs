@@ -1,0 +1,14 @@
+using System;
+
+namespace Obbetec.Exception
+{
+    /// <summary>
+    /// Carries no message or data, so callers can tell this case apart only by its type.
+    /// </summary>
+    public class NotFound : System.Exception
+    {
+        public NotFound()
+        {
+        }
+    }
+}
