@@ -132,7 +132,7 @@ namespace Obbetec.DatabaseManager
 			
 				string kind = "";
 
-				if(index.IndexType == Index.IndexTypes.Primary)
+				if(index.IndexType == Index.IndexTypes.PrimaryKey)
 				{
 					kind = " primary key";
 				}
@@ -227,11 +227,11 @@ namespace Obbetec.DatabaseManager
 
 			foreach(Index index in indexes)
 			{
-				if(index.Modification == Index.ModificationFlags.New)
+				if(index.Modification == Index.ModificationFlags.Added)
 				{
 					comment = string.Empty;
 					string kind = string.Empty;
-					if(index.IndexType == Index.IndexTypes.Primary)
+					if(index.IndexType == Index.IndexTypes.PrimaryKey)
 					{
 						kind = " primary key";
 					}

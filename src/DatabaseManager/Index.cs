@@ -3,7 +3,6 @@ using Obbetec.Manager.Data;
 using System.Data.SqlClient;
 using Obbetec.Manager.Properties;
 using Obbetec.Manager.Forms;
-using Obbetec.Manager.StatusBarPanels;
 using System.Windows.Forms;
 using Obbetec.Manager.Server;
 using Obbetec.Data.ObbetecClient;

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data;
 using Obbetec.Manager.Properties;
 using Obbetec.Manager.Forms;
-using Obbetec.Manager.StatusBarPanels;
 using System.Windows.Forms;
 
 namespace Obbetec.DatabaseManager

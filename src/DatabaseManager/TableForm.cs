@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using Obbetec.Manager.Forms;
 using Obbetec.Manager.Data;
-using Obbetec.Manager.Configure;
 using Obbetec.Manager.Server;
 using Obbetec.Manager.Controls;
 using Obbetec.Data.ObbetecClient;
@@ -1639,7 +1638,7 @@ namespace Obbetec.DatabaseManager
             // The index is found by the name shown in the current grid row.
             Index index = tableStructure.FindIndex(tableIndexes.Rows[rowIndx]["name"].ToString());
 
-            if (index.Modification == Index.ModificationFlags.NotModified) // НЕ добавленный, только обычных разрешаем редактировать.
+            if (index.Modification == Index.ModificationFlags.NotChanged) // НЕ добавленный, только обычных разрешаем редактировать.
             {
                 IndexForm form = new IndexForm(_table.Database);
                 form.IndexName   = index.IndexName;
@@ -1690,7 +1689,7 @@ namespace Obbetec.DatabaseManager
                 // The name is read before RemoveAt below, while the row still exists.
                 Index index = tableStructure.FindIndex(tableIndexes.Rows[rowIndx]["name"].ToString());
 
-                if (index.Modification == Index.ModificationFlags.NotModified)
+                if (index.Modification == Index.ModificationFlags.Added)
                     tableStructure.RemoveIndex(tableIndexes.Rows[rowIndx]["name"].ToString());
                 else
                     index.Modification = Index.ModificationFlags.Dropped;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Obbetec.Exception
+namespace Obbetec.Exceptions
 {
     /// <summary>
     /// Carries no message or data, so callers can tell this case apart only by its type.

@@ -1,6 +1,5 @@
 namespace Obbetec.Manager
 {
-	public delegate void TimerElapsedEventHandler (object sender, System.Timers.ElapsedEventArgs arg);
 
 	/// <summary>
 	/// Elapsed time only advances when the timer ticks, so Value lags real time by up to one

@@ -1341,7 +1341,7 @@ namespace Obbetec.Manager.Forms
 				}
 				// remove it
 				if(remove != null)
-					treeView.Nodes.Remove(remove);
+					remove.Remove();
 			}
 		}
 
@@ -1669,7 +1669,7 @@ namespace Obbetec.Manager.Forms
 				int index = node.Index;
 				TreeNode group = node.Parent;
 				objectViewContent.RemoveServer(node.Tag as Server);
-				treeView.Nodes.Remove(node);
+				node.Remove();
 				// reset all other server indices in group
 				for(int ndx = index; ndx < group.Nodes.Count; ndx++)
 				{
@@ -1731,7 +1731,7 @@ namespace Obbetec.Manager.Forms
 						int index = node.Index;
 						TreeNode serverGroup = node.Parent;
 						objectViewContent.RemoveServer(server);
-						treeView.Nodes.Remove(node);
+						node.Remove();
 						// reset all other server indices in group
 						for(int ndx = index; ndx < serverGroup.Nodes.Count; ndx++)
 						{
@@ -1981,7 +1981,7 @@ namespace Obbetec.Manager.Forms
 					// drop the database
 					database.DatabaseServer.DropDatabase(database);
 					// remove the database node
-					treeView.Nodes.Remove(node);
+					node.Remove();
 				}
 				catch(System.Runtime.InteropServices.COMException exception)
 				{
@@ -2007,7 +2007,7 @@ namespace Obbetec.Manager.Forms
 					// drop the procedure
 					database.DropProcedure(procedure.ProcedureName);
 					// remove the procedure node
-					treeView.Nodes.Remove(node);
+					node.Remove();
 					// close any procedure editor forms
 					ProcedureForm form = this.FindProcedureForm(procedure);
 					if(form != null)
@@ -2062,7 +2062,7 @@ namespace Obbetec.Manager.Forms
 					// drop the table
 					database.DropTable(table.Name);
 					// remove the table node
-					treeView.Nodes.Remove(node);
+					node.Remove();
 					// close any table editor forms
 					TableForm form = this.FindTableForm(table);
 					if(form != null)

@@ -1,0 +1,12 @@
+namespace Obbetec.DatabaseManager
+{
+	/// <summary>
+	/// Tags the Databases folder of a server node; it holds no state.
+	/// </summary>
+	public class DatabaseGroup
+	{
+		public DatabaseGroup()
+		{
+		}
+	}
+}
