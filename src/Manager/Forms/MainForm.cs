@@ -133,7 +133,7 @@ namespace Obbetec.Manager.Forms
 		/// Required designer variable.
 		/// </summary>
 		private System.ComponentModel.IContainer components;
-		private Obbetec.Manager.Properties.Settings privateSettings = new Obbetec.Manager.Properties.Settings();
+		private Obbetec.Manager.Properties.Settings privateSettings = Obbetec.Manager.Properties.Settings.Default;
 
 		public Obbetec.DatabaseManager.DatabaseObjectView ObjectView
 		{

@@ -11,7 +11,7 @@ namespace Obbetec.Manager.Forms
 		/// Every derived form shares the same Size, Location and WindowState entries, so whichever
 		/// form closes last decides how the next one opens.
 		/// </summary>
-		Obbetec.Manager.Properties.Settings formSettings = new Obbetec.Manager.Properties.Settings();
+		Obbetec.Manager.Properties.Settings formSettings = Obbetec.Manager.Properties.Settings.Default;
 
 		public SavingSettingsForm()
 		{
