@@ -883,6 +883,10 @@ namespace Obbetec.Manager.Forms
 			TreeNode source = (TreeNode)e.Data.GetData(typeof(TreeNode));
 			if(!source.Equals(target))
 			{
+				// The node is detached before the target's index is read and before it is
+				// inserted: a TreeNode can belong to only one collection, and a node dragged down
+				// past the target must not be counted in the target's index.
+				source.Remove();
 				TreeNodeCollection nodes;
 				int index = 0;
 				if(source.Tag is ServerGroup)
@@ -911,9 +915,6 @@ namespace Obbetec.Manager.Forms
 					}
 					(source.Tag as Server).ServerIndex = index;
 				}
-				// The node is detached before it is inserted, because a TreeNode can belong to
-				// only one collection.
-				source.Remove();
 				nodes.Insert(index, source);
 				treeView.SelectedNode = source;
 				// Stored content is rebuilt from the tree order after every move, so stored
