@@ -228,6 +228,15 @@ namespace ObbetecManager.Tests
 			Menu(databases, "CreateDatabaseGroupContextMenuItem_Click");
 			Assert.Equal(new[] { "Database name can not be blank" }, messages);
 			TreeNode database = databases.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
+			Ui.OnNextDialog(dialog =>
+			{
+				Answer(DialogResult.OK);
+				Find(dialog, "editDatabaseName").Text = name;
+				((Button)Find(dialog, "btnOk")).PerformClick();
+			});
+			Menu(databases, "CreateDatabaseGroupContextMenuItem_Click");
+			Assert.StartsWith("Error creating database.", messages[1]);
+			Assert.Single(databases.Nodes.Cast<TreeNode>(), n => n.Text == name);
 
 			string[] shown = null;
 			Ui.OnNextDialog(dialog =>
@@ -257,7 +266,7 @@ namespace ObbetecManager.Tests
 			Assert.Contains(database, databases.Nodes.Cast<TreeNode>());
 			Answer(DialogResult.Yes);
 			Menu(database, "DropDatabaseContextMenuItem_Click");
-			Assert.Equal(3, messages.Count);
+			Assert.Equal(4, messages.Count);
 			Assert.DoesNotContain(database, databases.Nodes.Cast<TreeNode>());
 			Menu(databases, "RefreshDatabaseGroupContextMenuItem_Click");
 			Assert.DoesNotContain(name, databases.Nodes.Cast<TreeNode>().Select(n => n.Text));
