@@ -138,7 +138,6 @@ namespace Obbetec.DatabaseManager
 			// btnOk
 			// 
 			this.btnOk.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
-			this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOk.Location = new System.Drawing.Point(128, 148);
 			this.btnOk.TabIndex = 8;
 			this.btnOk.Text = "OK";
@@ -257,12 +256,12 @@ namespace Obbetec.DatabaseManager
 				message = Resources.BlankIndexColumns;
 			else if(IndexType == Index.IndexTypes.ForeignKey && (ReferenceTable.Length == 0 || ReferenceTableColumns.Length == 0))
 				message = Resources.BlankIndexReference;
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, so it is set only once the input passed.
 			if(message.Length > 0)
-			{
 				MessageDialog.ShowWarningMessage(this, message);
-				// None keeps the dialog open so the input can be corrected.
-				this.DialogResult = DialogResult.None;
-			}
+			else
+				this.DialogResult = DialogResult.OK;
 		}
 	}
 }

@@ -126,7 +126,6 @@ namespace Obbetec.DatabaseManager
 			// 
 			// btnOk
 			// 
-			this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOk.Location = new System.Drawing.Point(144, 184);
 			this.btnOk.Name = "btnOk";
 			this.btnOk.TabIndex = 0;
@@ -264,11 +263,11 @@ namespace Obbetec.DatabaseManager
 
 		private void btnOk_Click( object sender, System.EventArgs e )
 		{
-			if( !ValidateInput() )
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, so it is set only once the input passed.
+			if( ValidateInput() )
 			{
-				// None cancels the close that the OK button's DialogResult would cause, so the
-				// user can correct the input.
-				DialogResult = DialogResult.None;
+				DialogResult = DialogResult.OK;
 			}
 		}
 

@@ -138,7 +138,6 @@ namespace Obbetec.Manager.Forms
 			// okButton
 			// 
 			this.okButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(124, 184);
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new System.Drawing.Size(75, 23);
@@ -188,12 +187,15 @@ namespace Obbetec.Manager.Forms
 
 		private void OKButton_Click(object sender, EventArgs e)
 		{
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, before this handler could refuse the input.
 			if (fileNameEdit.Text.Length == 0)
 			{
 				MessageDialog.ShowWarningMessage(this, "File name can not be blank.");
 				SelectTextBoxControl(fileNameEdit);
-				DialogResult = DialogResult.None;
 			}
+			else
+				DialogResult = DialogResult.OK;
 		}
 
 		private void BrowseButton_Click(object sender, EventArgs e)

@@ -164,7 +164,6 @@ namespace Obbetec.Manager.Forms
 			// okButton
 			// 
 			this.okButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(124, 184);
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new System.Drawing.Size(75, 23);
@@ -218,10 +217,10 @@ namespace Obbetec.Manager.Forms
 
 		private void OKButton_Click(object sender, EventArgs e)
 		{
-			// Resetting DialogResult keeps the dialog open, since the OK button would otherwise
-			// close it with OK.
-			if (!ValidateInput())
-				DialogResult = DialogResult.None;
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, before this handler could refuse the input.
+			if (ValidateInput())
+				DialogResult = DialogResult.OK;
 		}
 
 		private bool ValidateInput()
