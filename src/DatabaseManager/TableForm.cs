@@ -1694,6 +1694,10 @@ namespace Obbetec.DatabaseManager
                 else
                     index.Modification = Index.ModificationFlags.Dropped;
 
+                // Mono's DataGrid keeps a removed last row current and fails on the next click, so
+                // the row above it is made current first.
+                if (rowIndx > 0 && rowIndx == tableIndexes.Rows.Count - 1)
+                    this.gridIndexes.CurrentCell = new DataGridCell(rowIndx - 1, 0);
                 tableIndexes.Rows.RemoveAt(rowIndx);                
                 this.GenerateSql(); 
             }
