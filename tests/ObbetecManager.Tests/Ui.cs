@@ -106,7 +106,7 @@ namespace ObbetecManager.Tests
 		public static void InstallProgramFiles()
 		{
 			foreach (string name in new string[] { "Syntax.SQL.xml", "Syntax.DQL.xml" })
-				File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), name), BesideProgram(name), true);
+				File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Ui).Assembly.CodeBase).LocalPath), name), BesideProgram(name), true);
 		}
 	}
 }
