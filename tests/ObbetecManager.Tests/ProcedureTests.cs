@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using ActiproSoftware.SyntaxEditor;
+using Obbetec.DatabaseManager;
+using Obbetec.Manager.Forms;
+using Xunit;
+
+namespace ObbetecManager.Tests
+{
+	public class ProcedureTests
+	{
+		static Document Text(ProcedureForm form)
+		{
+			return Ui.Get<SyntaxEditor>(form, "procedureEditor").Document;
+		}
+
+		static ProcedureForm New(TableTests.Session s)
+		{
+			return s.Opened<ProcedureForm>(s.Folder(1), "CreateProcedureProcedureGroupContextMenuItem_Click");
+		}
+
+		[Fact]
+		public void ProcedureFromTheTemplateIsCreatedOpenedAlteredExecutedAndDropped()
+		{
+			using (TableTests.Session s = new TableTests.Session())
+			{
+				s.Sql("create table log (a int)");
+				ProcedureForm form = New(s);
+				string text = Text(form).Text.Replace("-- TODO: Add procedure name", "p").Replace("-- TODO: Add SQL statements", "insert into log values (1);");
+				Text(form).Text = text;
+				Ui.Click(form, "btnCreate_Click");
+				form.Close();
+				s.Refresh();
+
+				form = s.Opened<ProcedureForm>(s.Folder(1).Nodes[0], "TreeView_DoubleClick");
+				Assert.Equal(text, Text(form).Text);
+				Text(form).Text = text.Replace("values (1)", "values (2)");
+				Ui.Click(form, "btnCreate_Click");
+				form.Close();
+
+				TreeNode node = s.Folder(1).Nodes.Cast<TreeNode>().Single();
+				QueryForm query = s.Opened<QueryForm>(node, "ExecuteProcedureContextMenuItem_Click");
+				Ui.WaitFor(() => Ui.Get<RichTextBox>(query, "messages").Text != "");
+				Assert.Equal("EXEC p", Ui.Get<SyntaxEditor>(query, "queryEditor").Document.Text);
+				Assert.Equal(new object[] { 2 }, s.Select("select a from log").Rows.Cast<DataRow>().Select(r => r["a"]));
+
+				Ui.Answer(DialogResult.Yes);
+				s.Menu(node, "DropProcedureContextMenuItem_Click");
+				Assert.Empty(s.Folder(1).Nodes);
+				Assert.Empty(s.Database.GetProcedureList());
+			}
+		}
+
+		[Fact]
+		public void UnparsableTextIsRefusedAndTheUntouchedTemplateGivesTheServersError()
+		{
+			using (TableTests.Session s = new TableTests.Session())
+			{
+				ProcedureForm form = New(s);
+				string template = Text(form).Text;
+				List<string> messages = new List<string>();
+				Text(form).Text = "select 1";
+				Ui.Answer(DialogResult.OK, messages.Add);
+				Ui.Click(form, "btnCreate_Click");
+				Text(form).Text = template;
+				Ui.Answer(DialogResult.OK, messages.Add);
+				Ui.Click(form, "btnCreate_Click");
+
+				Assert.Equal("Error parsing procedure text.", messages[0]);
+				Assert.StartsWith("Error creating procedure.\n", messages[1]);
+				Assert.Empty(s.Folder(1).Nodes);
+			}
+		}
+	}
+}
