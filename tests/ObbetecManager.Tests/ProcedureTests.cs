@@ -33,6 +33,7 @@ namespace ObbetecManager.Tests
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
 				s.Refresh();
+				New(s); // a window of a procedure not made yet stays open meanwhile
 
 				form = s.Opened<ProcedureForm>(s.Folder(1).Nodes[0], "TreeView_DoubleClick");
 				Assert.Equal(text, Text(form).Text);

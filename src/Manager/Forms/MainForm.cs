@@ -1277,7 +1277,7 @@ namespace Obbetec.Manager.Forms
 			ProcedureForm procForm = null;
 			// Only open MDI children are searched, and the first match is returned.
 			for(int i = 0; i < base.MdiChildren.Length; ++i)
-				if(this.MdiChildren[i] is ProcedureForm && (this.MdiChildren[i] as ProcedureForm).ProcedureObject.Equals(proc))
+				if(this.MdiChildren[i] is ProcedureForm && proc.Equals((this.MdiChildren[i] as ProcedureForm).ProcedureObject))
 				{
 					procForm = this.MdiChildren[i] as ProcedureForm;
 					break;
