@@ -125,7 +125,6 @@ namespace Obbetec.DatabaseManager
 			// btnOk
 			// 
 			this.btnOk.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
-			this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOk.Location = new System.Drawing.Point(128, 142);
 			this.btnOk.Name = "btnOk";
 			this.btnOk.TabIndex = 6;
@@ -208,10 +207,11 @@ namespace Obbetec.DatabaseManager
 			{
 				Globals.ShowWarningMessage(this, "Database name can not be blank");
 				editDatabaseName.Select();
-				// The OK button sets the form's DialogResult to OK before this Click handler runs;
-				// resetting it to None keeps the dialog open so the name can be corrected.
-				this.DialogResult = DialogResult.None;
 			}
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, so it is set only once the name passed.
+			else
+				this.DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>

@@ -128,24 +128,28 @@ namespace ObbetecManager.Tests
 		public void ServerRegistrationRefusesABadNameAndPortAndKeepsTheServer()
 		{
 			Start(Group("Prod", 0));
-			bool[] stayedOpen = new bool[2];
-			Ui.OnNextDialog(dialog =>
-			{
-				Button ok = (Button)Find(dialog, "okButton");
-				Find(dialog, "editServerName").Text = "bad name!";
-				Answer(DialogResult.OK);
-				ok.PerformClick();
-				stayedOpen[0] = dialog.DialogResult == DialogResult.None;
-				Find(dialog, "editServerName").Text = "localhost";
-				Find(dialog, "editPort").Text = "70000";
-				Answer(DialogResult.OK);
-				ok.PerformClick();
-				stayedOpen[1] = dialog.DialogResult == DialogResult.None;
-				Find(dialog, "editPort").Text = Ui.Port.ToString();
-				ok.PerformClick();
-			});
+			Func<int> steps = Ui.Steps(
+				dialog =>
+				{
+					Find(dialog, "editServerName").Text = "bad name!";
+					Answer(DialogResult.OK);
+					((Button)Find(dialog, "okButton")).PerformClick();
+				},
+				dialog =>
+				{
+					Find(dialog, "editServerName").Text = "localhost";
+					Find(dialog, "editPort").Text = "70000";
+					Answer(DialogResult.OK);
+					((Button)Find(dialog, "okButton")).PerformClick();
+				},
+				dialog =>
+				{
+					Find(dialog, "editPort").Text = Ui.Port.ToString();
+					((Button)Find(dialog, "okButton")).PerformClick();
+				});
 			Menu(tree.Nodes[0], "ServerRegistrationContextMenuItem_Click");
-			Assert.Equal(new[] { true, true }, stayedOpen);
+			// the dialog stayed open after each refusal, for the next step
+			Assert.Equal(3, steps());
 			Assert.Equal(2, messages.Count);
 			TreeNode server = tree.Nodes[0].Nodes[0];
 			Assert.Equal("localhost:" + Ui.Port, server.Text);
@@ -218,14 +222,19 @@ namespace ObbetecManager.Tests
 			server.Expand();
 			TreeNode databases = server.Nodes[0];
 			string name = "tree" + Environment.TickCount % 100000;
-			Ui.OnNextDialog(dialog =>
-			{
-				Answer(DialogResult.OK);
-				((Button)Find(dialog, "btnOk")).PerformClick();
-				Find(dialog, "editDatabaseName").Text = name;
-				((Button)Find(dialog, "btnOk")).PerformClick();
-			});
+			Func<int> steps = Ui.Steps(
+				dialog =>
+				{
+					Answer(DialogResult.OK);
+					((Button)Find(dialog, "btnOk")).PerformClick();
+				},
+				dialog =>
+				{
+					Find(dialog, "editDatabaseName").Text = name;
+					((Button)Find(dialog, "btnOk")).PerformClick();
+				});
 			Menu(databases, "CreateDatabaseGroupContextMenuItem_Click");
+			Assert.Equal(2, steps());
 			Assert.Equal(new[] { "Database name can not be blank" }, messages);
 			TreeNode database = databases.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
 			Ui.OnNextDialog(dialog =>

@@ -39,6 +39,39 @@ namespace ObbetecManager.Tests
 			timer.Start();
 		}
 
+		/// <summary>
+		/// Runs the steps on the next modal form that opens, each in a timer tick of its own (as a
+		/// user's clicks come, with the form's own loop running in between) and only while that form
+		/// is open and on top; tells how many ran.
+		/// </summary>
+		public static Func<int> Steps(params Action<Form>[] steps)
+		{
+			int done = 0;
+			Form dialog = null;
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				Form top = null;
+				foreach (Form form in Application.OpenForms)
+					if (form.Modal && form.Visible)
+						top = form;
+				if (dialog == null)
+					dialog = top;
+				if (dialog == null || top != dialog)
+				{
+					if (dialog != null && !dialog.Visible)
+						timer.Dispose();
+					return;
+				}
+				steps[done++](dialog);
+				if (done == steps.Length)
+					timer.Dispose();
+			};
+			timer.Start();
+			return () => done;
+		}
+
 		/// <summary>Answers the next modal form with the given result, keeping its text.</summary>
 		public static void Answer(DialogResult result, Action<string> text = null)
 		{

@@ -70,7 +70,6 @@ namespace Obbetec.Manager.Forms
 			// okButton
 			// 
 			this.okButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Location = new System.Drawing.Point(124, 76);
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new System.Drawing.Size(75, 23);
@@ -116,10 +115,10 @@ namespace Obbetec.Manager.Forms
 
 		private void OKButton_Click(object sender, EventArgs e)
 		{
-			// Resetting DialogResult keeps the dialog open, since the OK button would otherwise
-			// close it with OK.
-			if (!ValidateInput())
-				DialogResult = DialogResult.None;
+			// The OK button has no DialogResult of its own: Mono starts closing a modal form as soon
+			// as its DialogResult is set, so it is set only once the input passed.
+			if (ValidateInput())
+				DialogResult = DialogResult.OK;
 		}
 
 		private bool ValidateInput()
