@@ -318,8 +318,9 @@ namespace Obbetec.DatabaseManager
             {
                 progressBar.Value = progressBar.Minimum;
             }
-            // stop the timer once the uninstall task has finished
-            if (theTask != null && theTask.ThreadState == System.Threading.ThreadState.Stopped)
+            // stop the timer once the uninstall task has finished (under Mono a thread that
+            // aborted itself reads "Stopped, AbortRequested", never plain Stopped)
+            if (theTask != null && !theTask.IsAlive)
             {
                 timer.Enabled = false;
                 this.wizard.Next();
