@@ -296,9 +296,10 @@ namespace Obbetec.Manager.Forms
 
         private void CreateStyles(DataGrid grid, DataTable table)
         {
-            // Exactly one table style is added and addressed as index 0, which relies on
-            // ClearStyles having run first.
-            grid.TableStyles.Add(new DataGridTableStyle());
+            // Exactly one table style is added, after ClearStyles, once the grid is bound to the
+            // table: Mono's grid keeps showing a removed style of the same name otherwise, which
+            // ClearStyles has emptied, so no columns would show from the second run on.
+            DataGridTableStyle style = new DataGridTableStyle();
             for (int i = 0; i < table.Columns.Count; i++)
             {
                 DataGridTextBoxColumn column = new DataGridTextBoxColumn();
@@ -310,12 +311,13 @@ namespace Obbetec.Manager.Forms
                 }
                 column.MappingName = table.Columns[i].ColumnName;
                 column.HeaderText = column.MappingName;
-                grid.TableStyles[0].GridColumnStyles.Add(column);
+                style.GridColumnStyles.Add(column);
             }
             // The style's mapping name must equal the table name, or the grid ignores the style
             // and falls back to default columns.
-            grid.TableStyles[0].MappingName = table.TableName;
+            style.MappingName = table.TableName;
             grid.DataSource = table;
+            grid.TableStyles.Add(style);
         }
 
         private void DisplayExecuteResults()
