@@ -1,0 +1,190 @@
+using System.Linq;
+using System.Windows.Forms;
+using Obbetec.DatabaseManager;
+using Obbetec.Manager.Forms;
+using Xunit;
+
+namespace ObbetecManager.Tests
+{
+	public class MonitorTests
+	{
+		/// <summary>Opens the main window on the test server and connects it from its context menu.</summary>
+		static TreeNode Connect(MainForm main)
+		{
+			TreeNode server = Ui.Get<TreeView>(main, "treeView").Nodes[0].Nodes[0];
+			Select(main, server);
+			Ui.Click(main, "ConnectServerContextMenuItem_Click");
+			return server;
+		}
+
+		static void Select(MainForm main, TreeNode node)
+		{
+			Ui.Get<TreeView>(main, "treeView").SelectedNode = node;
+		}
+
+		static Form DoubleClick(MainForm main, TreeNode node)
+		{
+			Select(main, node);
+			Ui.Click(main, "TreeView_DoubleClick");
+			Application.DoEvents();
+			return main.ActiveMdiChild;
+		}
+
+		static TreeNode Child<T>(TreeNode node)
+		{
+			return node.Nodes.Cast<TreeNode>().First(child => child.Tag is T);
+		}
+
+		static ListViewItem Item(ListView list, string text)
+		{
+			return list.Items.Cast<ListViewItem>().FirstOrDefault(item => item.Text == text);
+		}
+
+		[Fact]
+		public void SessionsShowTheQueryWindowsSessionWithDetailsFilterAndF5()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(QueryTests.Tree("localhost"));
+			try
+			{
+				TreeNode server = Connect(main);
+				QueryForm query = QueryTests.Open(main);
+				QueryTests.Run(query, "select pg_backend_pid()");
+				string id = QueryTests.Results(query).Rows[0][0].ToString();
+
+				TreeNode instance = Child<InstanceGroup>(server).Nodes[0];
+				foreach (TreeNode node in new[] { Child<Monitor>(server).Nodes[0], instance.Nodes[0] })
+				{
+					Form sessions = DoubleClick(main, node);
+					Assert.IsType<SessionListForm>(sessions);
+					ListView list = Ui.Get<ListView>(sessions, "lvSessions");
+					Assert.Equal("Pending", Item(list, id).SubItems[1].Text);
+					Item(list, id).Selected = true;
+					Assert.Equal(id, Ui.Get<Label>(sessions, "laSessionID").Text);
+					Assert.Equal("select pg_backend_pid()", Ui.Get<TextBox>(sessions, "txtSql").Text);
+				}
+				Assert.Equal("Sessions [localhost-" + instance.Text + "]", main.ActiveMdiChild.Text);
+
+				// The View items filter by running state; All brings every session back.
+				Form form = main.ActiveMdiChild;
+				ListView sessionList = Ui.Get<ListView>(form, "lvSessions");
+				Ui.Click(form, "miViewPending_Click");
+				Assert.Null(Item(sessionList, id));
+				Assert.DoesNotContain(sessionList.Items.Cast<ListViewItem>(), item => item.SubItems[1].Text == "Pending");
+				Ui.Click(form, "miViewAllTransactions_Click");
+				Assert.NotNull(Item(sessionList, id));
+
+				// F5 lists a session opened since.
+				QueryForm second = QueryTests.Open(main);
+				QueryTests.Run(second, "select pg_backend_pid()");
+				string secondId = QueryTests.Results(second).Rows[0][0].ToString();
+				Ui.Call(form, "lvSessions_KeyDown", sessionList, new KeyEventArgs(Keys.F5));
+				Assert.NotNull(Item(sessionList, secondId));
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		static string[] Groups(ListView list)
+		{
+			return list.Items.Cast<ListViewItem>().Where(item => item.Font.Bold).Select(item => item.Text).ToArray();
+		}
+
+		static long Inserted(ListView list)
+		{
+			return long.Parse(Item(list, "Number of inserted rows per second").SubItems[1].Text);
+		}
+
+		[Fact]
+		public void CurrentActivityShowsTheGroupsAndLargerInsertFiguresOnRefresh()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(QueryTests.Tree("localhost"));
+			try
+			{
+				TreeNode server = Connect(main);
+				QueryForm query = QueryTests.Open(main);
+				QueryTests.Run(query, "drop schema if exists qact cascade; create schema qact; create table qact.t (id int)");
+
+				TreeNode activity = Child<Monitor>(server).Nodes[1];
+				Form form = DoubleClick(main, activity);
+				Assert.Equal("Current activity [localhost]", form.Text);
+				ListView list = Ui.Get<ListView>(form, "lvParameters");
+				Assert.Equal(new[] { "Tables Activity", "Transactions Activity" }, Groups(list));
+				long before = Inserted(list);
+
+				QueryTests.Run(query, "insert into qact.t select generate_series(1, 50)");
+				query.Close();
+				Ui.WaitFor(() =>
+				{
+					Ui.Click(form, "btnRefresh_Click");
+					return Inserted(list) >= before + 50;
+				});
+
+				// Double-clicking again brings the same window forward.
+				DoubleClick(main, Child<InstanceGroup>(server).Nodes[0].Nodes[1]);
+				Assert.Same(form, DoubleClick(main, activity));
+				Assert.Equal(2, main.MdiChildren.OfType<ActivityForm2>().Count());
+
+				Form instance = main.MdiChildren.OfType<ActivityForm2>().First(child => child != form);
+				Assert.Equal(new[] { "Tables Activity", "Transactions Activity", "Transaction Log Activity", "Locks Activity",
+					"Cache Manager Activity", "Network Activity", "Process Activity" }, Groups(Ui.Get<ListView>(instance, "lvParameters")));
+				Assert.Contains(Ui.Get<ListView>(instance, "lvParameters").Items.Cast<ListViewItem>(),
+					item => item.Text == "Number of connections on the process" && long.Parse(item.SubItems[1].Text) > 0);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void AlterClusterDropsTheRemovedInstance()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(QueryTests.Tree("localhost"));
+			string other = "127.0.0.1:" + Ui.Port;
+			QueryForm query = QueryTests.Open(main);
+			try
+			{
+				TreeNode server = Connect(main);
+				// The same server under another address stands for a second instance.
+				QueryTests.Run(query, "alter cluster (add endpoint '" + other + "')");
+				Select(main, server);
+				Ui.Click(main, "RefreshServerContextMenuItem_Click");
+				TreeNode cluster = Child<InstanceGroup>(server);
+				Assert.Equal(new[] { "localhost:" + Ui.Port, other }, cluster.Nodes.Cast<TreeNode>().Select(node => node.Text));
+
+				Select(main, cluster.Nodes[1]);
+				string endpoint = null;
+				Ui.OnNextDialog(dialog =>
+				{
+					endpoint = Ui.Get<TextBox>(dialog, "editEndPoint").Text;
+					dialog.DialogResult = DialogResult.Cancel;
+				});
+				Ui.Click(main, "PropertiesClusterInstanceContextMenuItem_Click");
+				Assert.Equal(other, endpoint);
+
+				Select(main, cluster);
+				Ui.OnNextDialog(dialog =>
+				{
+					ListBox list = Ui.Get<ListBox>(dialog, "clusterServersList");
+					list.SelectedIndex = list.Items.Cast<object>().Select(item => item.ToString()).ToList().IndexOf(other);
+					Ui.Click(dialog, "buttonRemove_Click");
+					Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+				});
+				Ui.Click(main, "AlterClusterContextMenuItem_Click");
+				Select(main, server);
+				Ui.Click(main, "RefreshServerContextMenuItem_Click");
+				Assert.Equal(new[] { "localhost:" + Ui.Port }, Child<InstanceGroup>(server).Nodes.Cast<TreeNode>().Select(node => node.Text));
+			}
+			finally
+			{
+				QueryTests.Run(query, "delete from system.instances where current = 0");
+				main.Close();
+			}
+		}
+	}
+}
