@@ -150,7 +150,6 @@ namespace Obbetec.DatabaseManager
 			// 
 			// buttonAlter
 			// 
-			this.buttonAlter.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.buttonAlter.Location = new System.Drawing.Point(208, 208);
 			this.buttonAlter.Name = "buttonAlter";
 			this.buttonAlter.TabIndex = 6;
@@ -202,13 +201,13 @@ namespace Obbetec.DatabaseManager
 				// Connects to the instance read as MyInstance in the constructor.
 				string conn = Obbetec.Manager.Server.ServerClass.BuildConnectionString(server.HostName, server.PortNumber, instanceId, string.Empty);
 				DataClass.Execute(conn, statement);
+				// The Alter button has no DialogResult of its own: Mono starts closing a modal form
+				// as soon as its DialogResult is set, so a failed statement keeps the dialog open.
+				DialogResult = DialogResult.OK;
 			}
 			catch(Exception x)
 			{
 				MessageDialog.ShowErrorMessage(this, x.Message);
-				// The Alter button closes the dialog with OK, so setting None after a failed
-				// statement keeps the dialog open.
-				DialogResult = DialogResult.None;
 			}
 			finally
 			{
@@ -326,6 +325,8 @@ namespace Obbetec.DatabaseManager
 				validateStatement = string.Format("alter cluster ({0})", validateStatement);
 				ExecuteAlterClusterStatement(cluster.Server, validateStatement, currentInstance);
 			}
+			else
+				DialogResult = DialogResult.OK;
 		}
 	}
 }

@@ -109,7 +109,6 @@ namespace Obbetec.Manager.Forms
             // btnOk
             // 
             this.btnOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOk.Location = new System.Drawing.Point(124, 105);
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new System.Drawing.Size(75, 23);
@@ -168,11 +167,12 @@ namespace Obbetec.Manager.Forms
 			if( comboHostName.Text.Length == 0 )
 			{				
 				Obbetec.DatabaseManager.Globals.ShowWarningMessage( this, "Host name can not be blank." );
-				// Setting None keeps the dialog open, because btnOk's DialogResult would otherwise
-				// close it as OK.
-				this.DialogResult = DialogResult.None;
 				comboHostName.Select();				
 			}			
+			// btnOk has no DialogResult of its own: Mono starts closing a modal form as soon as its
+			// DialogResult is set, so it is set only once the host name passed.
+			else
+				this.DialogResult = DialogResult.OK;
 		}
 
 
