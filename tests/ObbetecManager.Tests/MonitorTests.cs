@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Obbetec.DatabaseManager;
@@ -140,6 +141,14 @@ namespace ObbetecManager.Tests
 			}
 		}
 
+		/// <summary>Selects the server in one of ClusterForm's lists and moves it with the button.</summary>
+		static void Move(Form dialog, string list, string server, string button)
+		{
+			ListBox box = Ui.Get<ListBox>(dialog, list);
+			box.SelectedIndex = box.Items.Cast<object>().Select(item => item.ToString()).ToList().IndexOf(server);
+			Ui.Click(dialog, button);
+		}
+
 		[Fact]
 		public void AlterClusterDropsTheRemovedInstance()
 		{
@@ -167,15 +176,26 @@ namespace ObbetecManager.Tests
 				Ui.Click(main, "PropertiesClusterInstanceContextMenuItem_Click");
 				Assert.Equal(other, endpoint);
 
+				// Dropping the server's own instance is refused and the dialog stays open; then the
+				// other instance is dropped.
+				string own = "localhost:" + Ui.Port, refusal = null;
 				Select(main, cluster);
-				Ui.OnNextDialog(dialog =>
-				{
-					ListBox list = Ui.Get<ListBox>(dialog, "clusterServersList");
-					list.SelectedIndex = list.Items.Cast<object>().Select(item => item.ToString()).ToList().IndexOf(other);
-					Ui.Click(dialog, "buttonRemove_Click");
-					Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
-				});
+				Func<int> steps = Ui.Steps(
+					dialog =>
+					{
+						Move(dialog, "clusterServersList", own, "buttonRemove_Click");
+						Ui.Answer(DialogResult.OK, text => refusal = text);
+						Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+					},
+					dialog =>
+					{
+						Move(dialog, "availableServersList", own, "buttonAdd_Click");
+						Move(dialog, "clusterServersList", other, "buttonRemove_Click");
+						Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+					});
 				Ui.Click(main, "AlterClusterContextMenuItem_Click");
+				Assert.Equal(2, steps());
+				Assert.Contains("cannot be dropped", refusal);
 				Select(main, server);
 				Ui.Click(main, "RefreshServerContextMenuItem_Click");
 				Assert.Equal(new[] { "localhost:" + Ui.Port }, Child<InstanceGroup>(server).Nodes.Cast<TreeNode>().Select(node => node.Text));

@@ -62,6 +62,31 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
+		public void BlankHostNameIsRefusedAndTheConnectDialogStaysOpen()
+		{
+			MainForm main = StartTests.Start(Tree("localhost"));
+			try
+			{
+				string warning = null;
+				Func<int> steps = Ui.Steps(
+					dialog =>
+					{
+						Ui.Answer(DialogResult.OK, text => warning = text);
+						Ui.Get<Button>(dialog, "btnOk").PerformClick();
+					},
+					dialog => dialog.DialogResult = DialogResult.Cancel);
+				Ui.Click(main, "NewQueryMenuItem_Click");
+				Assert.Equal(2, steps());
+				Assert.Equal("Host name can not be blank.", warning);
+				Assert.Empty(main.MdiChildren);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
 		public void QueryWindowRunsAnInsertAndASelectInTheChosenDatabase()
 		{
 			Ui.InstallProgramFiles();
