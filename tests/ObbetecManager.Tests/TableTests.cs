@@ -282,8 +282,6 @@ namespace ObbetecManager.Tests
 				Ui.Get<TextBox>(form, "editTableName").Text = "t";
 				Grid(form, "columns").Rows.Add("a", "int", false, null, null, false);
 				List<string> refusals = new List<string>();
-				// each answer in a tick of its own, as a user's clicks come, so the dialog's own loop
-				// runs in between
 				Action<IndexForm>[] edits =
 				{
 					index => { },
@@ -292,22 +290,17 @@ namespace ObbetecManager.Tests
 					index => index.SelectedColumns = "a",
 					index => index.IndexType = Index.IndexTypes.PrimaryKey,
 				};
-				Action<int> step = null;
-				step = i => Ui.OnNextDialog(dialog =>
+				// each answer in a tick of its own, as a user's clicks come, so the dialog's own loop
+				// runs in between
+				Func<int> steps = Ui.Steps(edits.Select((edit, i) => (Action<Form>)(dialog =>
 				{
-					IndexForm index = dialog as IndexForm;
-					if (index == null)
-						return;
-					edits[i](index);
-					bool refused = i < edits.Length - 1;
-					if (refused)
+					edit((IndexForm)dialog);
+					if (i < edits.Length - 1)
 						Ui.Answer(DialogResult.OK, refusals.Add);
-					Ui.Get<Button>(index, "btnOk").PerformClick();
-					if (refused)
-						step(i + 1);
-				});
-				step(0);
+					Ui.Get<Button>(dialog, "btnOk").PerformClick();
+				})).ToArray());
 				Ui.Click(form, "butCreateIndex_Click");
+				Assert.Equal(edits.Length, steps());
 				Assert.Equal(new[] { Resources.BlankIndexName, Resources.BlankIndexType, Resources.BlankIndexColumns, Resources.BlankIndexReference }, refusals);
 				Assert.Equal(new object[] { "pk" }, Column(Grid(form, "indexes"), "name"));
 				Assert.Contains("constraint pk primary key (a)", Sql(form));

@@ -20,6 +20,16 @@ namespace ObbetecManager.Tests
 			get { return Convert.ToInt32(Environment.GetEnvironmentVariable("OBBETEC_TEST_PORT") ?? "5990"); }
 		}
 
+		/// <summary>The modal form on top (a dialog or a message box), or null.</summary>
+		static Form TopDialog()
+		{
+			Form dialog = null;
+			foreach (Form form in Application.OpenForms)
+				if (form.Modal && form.Visible)
+					dialog = form;
+			return dialog;
+		}
+
 		/// <summary>Calls answer with the next modal form (a dialog or a message box) that opens.</summary>
 		public static void OnNextDialog(Action<Form> answer)
 		{
@@ -27,10 +37,7 @@ namespace ObbetecManager.Tests
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
-				Form dialog = null;
-				foreach (Form form in Application.OpenForms)
-					if (form.Modal && form.Visible)
-						dialog = form;
+				Form dialog = TopDialog();
 				if (dialog == null)
 					return;
 				timer.Dispose();
@@ -52,10 +59,7 @@ namespace ObbetecManager.Tests
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
-				Form top = null;
-				foreach (Form form in Application.OpenForms)
-					if (form.Modal && form.Visible)
-						top = form;
+				Form top = TopDialog();
 				if (dialog == null)
 					dialog = top;
 				if (dialog == null || top != dialog)
