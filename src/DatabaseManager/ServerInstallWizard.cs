@@ -302,7 +302,7 @@ namespace Obbetec.DatabaseManager
             if (progressBar.Value == progressBar.Maximum)
                 progressBar.Value = progressBar.Minimum;
             // stop the timer once the install task has finished
-            if (theTask != null && theTask.ThreadState == System.Threading.ThreadState.Stopped)
+            if (theTask != null && !theTask.IsAlive)
             {
                 timer.Enabled = false;
                 this.wizard.Next();
