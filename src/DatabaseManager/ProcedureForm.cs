@@ -198,12 +198,6 @@ namespace Obbetec.DatabaseManager
 
 		private void btnCreate_Click(object sender, System.EventArgs e)
 		{
-			if(procedure != null)
-			{
-				database.DropProcedure(procedure.ProcedureName);
-				(this.MdiParent as MainForm).RemoveProcedure(procedure);
-			}
-
 			string procSql = procedureEditor.Document.Text;
 
 			string procName = "";
@@ -220,15 +214,22 @@ namespace Obbetec.DatabaseManager
 				return;
 			}
 
-			// If the text names another database on the same server, the procedure is created
-			// there instead.
-			if (databaseName.Length > 0 && databaseName.ToLower() != database.DatabaseName.ToLower())
-			{
-				database = (this.MdiParent as MainForm).GetServerDatabase(database.DatabaseServer, databaseName);
-			}
-
 			try
 			{
+				// The old procedure is dropped only once the new text has parsed.
+				if(procedure != null)
+				{
+					database.DropProcedure(procedure.ProcedureName);
+					(this.MdiParent as MainForm).RemoveProcedure(procedure);
+				}
+
+				// If the text names another database on the same server, the procedure is created
+				// there instead.
+				if (databaseName.Length > 0 && databaseName.ToLower() != database.DatabaseName.ToLower())
+				{
+					database = (this.MdiParent as MainForm).GetServerDatabase(database.DatabaseServer, databaseName);
+				}
+
 				procedure = database.CreateProcedure(procName, procSql);
 
 				// A null result skips the tree update, but the button still switches to Apply.

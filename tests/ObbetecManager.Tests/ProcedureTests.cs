@@ -22,7 +22,7 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
-		public void ProcedureFromTheTemplateIsCreatedOpenedAlteredExecutedAndDropped()
+		public void ProcedureFromTheTemplateIsCreatedOpenedAlteredOnlyWhenItParsesExecutedAndDropped()
 		{
 			using (TableTests.Session s = new TableTests.Session())
 			{
@@ -37,6 +37,13 @@ namespace ObbetecManager.Tests
 
 				form = s.Opened<ProcedureForm>(s.Folder(1).Nodes[0], "TreeView_DoubleClick");
 				Assert.Equal(text, Text(form).Text);
+				string message = null;
+				Text(form).Text = text.Replace("create procedure", "make procedure");
+				Ui.Answer(DialogResult.OK, m => message = m);
+				Ui.Click(form, "btnCreate_Click");
+				Assert.Equal("Error parsing procedure text.", message);
+				Assert.Single(s.Database.GetProcedureList());
+				Assert.Single(s.Folder(1).Nodes);
 				Text(form).Text = text.Replace("values (1)", "values (2)");
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
