@@ -228,8 +228,9 @@ namespace Obbetec.DatabaseManager
                     break;
                 }
             }
+            string endpoint = string.Format("{0}:{1}", ipAddress, PortNumber);
             RegistryKey net = Registry.LocalMachine.CreateSubKey(string.Format(@"software\obbetec\nodes\[{0}]\net", ServerId));
-            net.SetValue("endpoint", string.Format("{0}:{1}", ipAddress, PortNumber));
+            net.SetValue("endpoint", endpoint);
             net.Close();
         }
 

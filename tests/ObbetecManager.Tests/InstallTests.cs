@@ -20,7 +20,8 @@ namespace ObbetecManager.Tests
 	/// </summary>
 	public class InstallTests
 	{
-		const int InstallPort = 5997;
+		/// <summary>The first of the two ports the installed servers get, the test run's own.</summary>
+		static readonly int InstallPort = Ui.Port + 1000;
 
 		[DllImport("libc", SetLastError = true)]
 		static extern int seteuid(int euid);
@@ -129,36 +130,57 @@ namespace ObbetecManager.Tests
 			string[] missing = MissingKeys();
 			Executable = Script();
 			MainForm form = StartTests.Start("<ObjectView><ServerGroup Name=\"Local\" Index=\"0\" /></ObjectView>");
-			int id = -1;
+			int[] ids = { -1, -1, -1 };
 			try
 			{
 				TreeNode group = Ui.Get<TreeView>(form, "treeView").Nodes[0];
 				string[] finish = new string[1];
+				// two servers, as nodes [a] and [b] with a < b
+				for (int i = 0; i < 2; i++)
+				{
+					Answer(finish, dialog =>
+					{
+						Ui.Get<TextBox>(dialog, "editHostName").Text = "localhost";
+						Ui.Get<TextBox>(dialog, "editPort").Text = (InstallPort + i).ToString();
+						ids[i] = Convert.ToInt32(Ui.Get<TextBox>(dialog, "editServerId").Text);
+					});
+					Ui.Call(form, "RunServerInstallationWizard", group);
+					Assert.StartsWith("Installation Complete", finish[0]);
+					Assert.Equal("localhost:" + (InstallPort + i), group.Nodes[i].Text);
+					Assert.Equal("127.0.0.1:" + (InstallPort + i), Registry.LocalMachine.OpenSubKey(Node(ids[i]) + @"\net").GetValue("endpoint"));
+				}
+				Assert.True((bool)Ui.Call(form, "ConnectToServer", group.Nodes[0]));
+
+				// an install with a blank port is refused and leaves no node
 				Answer(finish, dialog =>
 				{
-					Ui.Get<TextBox>(dialog, "editHostName").Text = "localhost";
-					Ui.Get<TextBox>(dialog, "editPort").Text = InstallPort.ToString();
-					id = Convert.ToInt32(Ui.Get<TextBox>(dialog, "editServerId").Text);
+					Ui.Get<TextBox>(dialog, "editPort").Text = "";
+					ids[2] = Convert.ToInt32(Ui.Get<TextBox>(dialog, "editServerId").Text);
 				});
 				Ui.Call(form, "RunServerInstallationWizard", group);
-				Assert.StartsWith("Installation Complete", finish[0]);
-				TreeNode node = group.Nodes[0];
-				Assert.Equal("localhost:" + InstallPort, node.Text);
-				Assert.Equal("127.0.0.1:" + InstallPort, Registry.LocalMachine.OpenSubKey(Node(id) + @"\net").GetValue("endpoint"));
-				Assert.True((bool)Ui.Call(form, "ConnectToServer", node));
+				Assert.StartsWith("Installation Failed", finish[0]);
+				Assert.Null(Registry.LocalMachine.OpenSubKey(Node(ids[2])));
 
-				Answer(finish);
-				Ui.Call(form, "UninstallServer", node);
-				Assert.StartsWith("Uninstallation Complete", finish[0]);
-				Assert.Null(node.TreeView);
-				Assert.Null(Registry.LocalMachine.OpenSubKey(Node(id)));
-				Assert.False(Answers(InstallPort));
+				// the second is still found installed here once the first is gone
+				TreeNode[] nodes = group.Nodes.Cast<TreeNode>().ToArray();
+				for (int i = 0; i < 2; i++)
+				{
+					Answer(finish);
+					Ui.Call(form, "UninstallServer", nodes[i]);
+					Assert.StartsWith("Uninstallation Complete", finish[0]);
+					Assert.Null(nodes[i].TreeView);
+					Assert.Null(Registry.LocalMachine.OpenSubKey(Node(ids[i])));
+					Assert.False(Answers(InstallPort + i));
+				}
 			}
 			finally
 			{
 				form.Close();
-				if (id >= 0 && Registry.LocalMachine.OpenSubKey(Node(id)) != null)
-					Process.Start(Script(), string.Format("-startup/instance={0} -startup/console=1 -startup/mode=2", id)).WaitForExit();
+				for (int i = 0; i < 2; i++)
+					if (ids[i] >= 0 && Registry.LocalMachine.OpenSubKey(Node(ids[i])) != null)
+						Process.Start(Script(), string.Format("-startup/instance={0} -startup/console=1 -startup/mode=2", ids[i])).WaitForExit();
+				if (ids[2] >= 0)
+					Registry.LocalMachine.DeleteSubKeyTree(Node(ids[2]), false);
 				Restore(executable, missing);
 			}
 		}

@@ -1488,12 +1488,10 @@ namespace Obbetec.Manager.Forms
 			if(cobrasKey != null)
 			{
 				// search subkeys for server instances
-				int index = 0;
-				RegistryKey instance = null;
-				do
+				foreach(string name in cobrasKey.GetSubKeyNames())
 				{
 					// get the next instance key
-					instance = cobrasKey.OpenSubKey(string.Format(@"[{0}]\net", index));
+					RegistryKey instance = cobrasKey.OpenSubKey(name + @"\net");
 					if(instance != null)
 					{
 						// extract values
@@ -1520,8 +1518,7 @@ namespace Obbetec.Manager.Forms
 								break;
 						}
 					}
-					index++;
-                } while(instance != null);
+				}
 				cobrasKey.Close();
 			}
 			return isLocal;
