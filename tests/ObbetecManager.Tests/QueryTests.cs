@@ -61,6 +61,25 @@ namespace ObbetecManager.Tests
 			return Ui.Get<ToolStripButton>(query, button).Enabled;
 		}
 
+		/// <summary>An item of the Query menu that the main window shows, merged from the active query window.</summary>
+		static MenuItem QueryMenu(MainForm main, string text)
+		{
+			foreach (MenuItem menu in main.ActiveMdiChild.MergedMenu.MenuItems)
+				if (menu.Text == "&Query")
+					foreach (MenuItem item in menu.MenuItems)
+						if (item.Text == text)
+							return item;
+			return null;
+		}
+
+		/// <summary>Clicks the item of the main window's Query menu, as a user can only while it is enabled.</summary>
+		static void ClickQueryMenu(MainForm main, string text)
+		{
+			MenuItem item = QueryMenu(main, text);
+			Assert.True(item.Enabled, text);
+			item.PerformClick();
+		}
+
 		[Fact]
 		public void BlankHostNameIsRefusedAndTheConnectDialogStaysOpen()
 		{
@@ -224,6 +243,60 @@ namespace ObbetecManager.Tests
 				string stopped = Status(query, "timePanel");
 				Assert.True(stopped.CompareTo("00:00:10") < 0, stopped);
 				Assert.Equal("1 row(s) affected", Run(query, "select 1"));
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void QueryMenuBeginsRollsBackAndCommitsWithAutoCommitOff()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(Tree("localhost"));
+			try
+			{
+				QueryForm query = Open(main);
+				Run(query, "drop schema if exists qmenu cascade; create schema qmenu; create table qmenu.t (id int)");
+				Ui.OnNextDialog(dialog =>
+				{
+					Ui.Get<CheckBox>(dialog, "checkAutoCommit").Checked = false;
+					Ui.Get<Button>(dialog, "buttonOk").PerformClick();
+				});
+				ClickQueryMenu(main, "Connection P&roperties");
+				ClickQueryMenu(main, "&Begin Transaction");
+				Run(query, "insert into qmenu.t values (1)");
+				ClickQueryMenu(main, "Ro&llback Active Transaction");
+				Assert.False(QueryMenu(main, "Ro&llback Active Transaction").Enabled);
+				ClickQueryMenu(main, "&Begin Transaction");
+				Run(query, "insert into qmenu.t values (2)");
+				ClickQueryMenu(main, "Co&mmit Active Transaction");
+
+				Run(query, "select id from qmenu.t");
+				Assert.Equal(1, Results(query).Rows.Count);
+				Assert.Equal(2, Results(query).Rows[0][0]);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void QueryMenuOffersOnlyCancelWhileAQueryRuns()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(Tree("localhost"));
+			try
+			{
+				QueryForm query = Open(main);
+				Editor(query).Document.Text = "select pg_sleep(20)";
+				ClickQueryMenu(main, "&Execute Query");
+				Assert.False(QueryMenu(main, "&Execute Query").Enabled);
+				ClickQueryMenu(main, "&Cancel Executing Query");
+				Assert.Equal("Command execution cancelled by the user", Ui.Get<RichTextBox>(query, "messages").Text);
+				Assert.True(QueryMenu(main, "&Execute Query").Enabled);
 			}
 			finally
 			{

@@ -396,6 +396,13 @@ namespace Obbetec.Manager.Forms
             commitTransactionMenuItem.Enabled       = toolCommandCommit.Enabled;
             rollbackTransactionMenuItem.Enabled     = toolCommandRollback.Enabled;
             connectionPropertiesMenuItem.Enabled    = toolCommandProperties.Enabled;
+            // The main window shows merged copies of the Query menu; under Mono they do not follow
+            // the items above, so they are set too (on .NET Framework they share the same state).
+            if (MergedMenu != null)
+                foreach (MenuItem merged in MergedMenu.MenuItems)
+                    if (merged.Text == queryMenuItem.Text)
+                        for (int i = 0; i < merged.MenuItems.Count; i++)
+                            merged.MenuItems[i].Enabled = queryMenuItem.MenuItems[i].Enabled;
 
             toolCommands.Update();
             menuQuery.Update();
