@@ -151,6 +151,9 @@ namespace Obbetec.DatabaseManager
                 });
 
 				gridColumns.Resize += new EventHandler(tableStyle.OnDataGridResize);
+				// Mono's DataGrid adds the row typed into only when its new row is made current; an
+				// empty table's new row is current from the start, so the first value typed was lost.
+				gridColumns.Enter += delegate { gridColumns.CurrentCell = gridColumns.CurrentCell; };
 
 				gridColumns.TableStyles.Add(tableStyle);
 
@@ -217,7 +220,11 @@ namespace Obbetec.DatabaseManager
             tableIndexes.Columns.Add(id);
 
             // Must run after the "id" column exists, because LoadIndexesTable writes row["id"].
+            // Mono's DataGrid, bound to a table while that is empty, fails to take its first row, so
+            // the rows are loaded with the grid unbound.
+            gridIndexes.DataSource = null;
             LoadIndexesTable();
+            gridIndexes.DataSource = tableIndexes;
             ShowParentIndexInfo();
             ShowChildIndexesInfo();
         }
@@ -1411,6 +1418,9 @@ namespace Obbetec.DatabaseManager
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            // Mono's autoscaling stretches the Right-anchored group box past its page, and the
+            // Update button with it; it is fitted to the page again, as .NET leaves it.
+            gbTableStatistics.Width = tpStatistics.ClientSize.Width - 2 * gbTableStatistics.Left;
 
             GetTableStatistics();
             UpdatePerformanceCounters(new PerformanceCounters());
@@ -1624,8 +1634,16 @@ namespace Obbetec.DatabaseManager
                 row["unique"] = un;
                 row["index_type"] = type.ToString();
                 // Appended last, the same position Indexes.Add used, keeping grid rows aligned
-                // with the structure.
+                // with the structure. The first row is added with the grid unbound (see
+                // SetupIndexesGrid); bound again, the grid has it current, as .NET's grid makes it.
+                if (tableIndexes.Rows.Count == 0)
+                    gridIndexes.DataSource = null;
                 tableIndexes.Rows.Add(row);
+                if (gridIndexes.DataSource == null)
+                {
+                    gridIndexes.DataSource = tableIndexes;
+                    gridIndexes_CurrentCellChanged(gridIndexes, EventArgs.Empty);
+                }
 
                 this.GenerateSql(); 
             }
@@ -1638,7 +1656,7 @@ namespace Obbetec.DatabaseManager
             // The index is found by the name shown in the current grid row.
             Index index = tableStructure.FindIndex(tableIndexes.Rows[rowIndx]["name"].ToString());
 
-            if (index.Modification == Index.ModificationFlags.NotChanged) // НЕ добавленный, только обычных разрешаем редактировать.
+            if (index.Modification == Index.ModificationFlags.Added) // only an index added in the form, as gridIndexes_CurrentCellChanged enables the button
             {
                 IndexForm form = new IndexForm(_table.Database);
                 form.IndexName   = index.IndexName;
