@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Data;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
 using Obbetec.DatabaseManager;
+using Obbetec.Manager.Controls;
 using Obbetec.Manager.Data;
 using Obbetec.Manager.Forms;
 using Obbetec.Manager.Properties;
@@ -135,6 +137,13 @@ namespace ObbetecManager.Tests
 			Ui.Get<DataGrid>(form, "gridIndexes").CurrentCell = new DataGridCell(row, 0);
 			Ui.Answer(DialogResult.Yes);
 			Ui.Click(form, "butDropIndex_Click");
+		}
+
+		/// <summary>The index names as the indexes grid shows them.</summary>
+		static string[] IndexRows(TableForm form)
+		{
+			DataGrid grid = Ui.Get<DataGrid>(form, "gridIndexes");
+			return Enumerable.Range(0, grid.VisibleRowCount).Select(i => (string)grid[i, 0]).ToArray();
 		}
 
 		/// <summary>Answers Export or Import Data: file, header row and delimiter, then OK.</summary>
@@ -308,6 +317,61 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
+		public void TheGridsShowTheFirstIndexAndColumnAndEditChangesAnAddedIndex()
+		{
+			using (Session s = new Session())
+			{
+				s.Sql("create table one (a int, constraint pk_one primary key (a))");
+				s.Refresh();
+				TableForm form = s.Open("one");
+				IndexesPage(form);
+				Assert.Equal(new[] { "pk_one" }, IndexRows(form));
+				form.Close();
+
+				// a new table's first column, clicked and typed into its grid
+				form = s.New();
+				Ui.Get<TextBox>(form, "editTableName").Text = "t";
+				DataGrid columns = Ui.Get<DataGrid>(form, "gridColumns");
+				GridColumnStylesCollection styles = columns.TableStyles[0].GridColumnStyles;
+				columns.Focus();
+				columns.CurrentCell = new DataGridCell(0, 0);
+				((DataGridTextBoxColumn)styles[0]).TextBox.Text = "a";
+				columns.CurrentCell = new DataGridCell(0, 1);
+				ComboBox type = ((DataGridComboBoxColumn)styles[1]).ComboBox;
+				type.SelectedItem = "int";
+				Ui.Call(type, "OnSelectionChangeCommitted", EventArgs.Empty);
+				columns.CurrentCell = new DataGridCell(1, 0);
+				Assert.Equal("a", columns[0, 0]);
+
+				AddIndex(form, "pk_t", Index.IndexTypes.PrimaryKey, true, "a");
+				Assert.Equal(new[] { "pk_t" }, IndexRows(form));
+				AddIndex(form, "ix_t", Index.IndexTypes.Secondary, false, "a");
+				Assert.Equal(new[] { "pk_t", "ix_t" }, IndexRows(form));
+
+				// Edit... on the added primary key, current since it was added
+				string shown = null;
+				Ui.OnNextDialog(dialog =>
+				{
+					IndexForm index = (IndexForm)dialog;
+					shown = index.IndexName + " " + index.SelectedColumns;
+					index.IndexName = "pk_a";
+					Ui.Get<Button>(index, "btnOk").PerformClick();
+				});
+				Ui.Get<Button>(form, "butEditIndex").PerformClick();
+				Assert.Equal("pk_t a", shown);
+				Assert.Equal(new[] { "pk_a", "ix_t" }, IndexRows(form));
+				Assert.Contains("constraint pk_a primary key (a)", Sql(form));
+				Ui.Click(form, "butCreate_Click");
+				form.Close();
+
+				form = s.Open("t");
+				Assert.Equal("a", Ui.Get<DataGrid>(form, "gridColumns")[0, 0]);
+				IndexesPage(form);
+				Assert.Equal(new[] { "pk_a", "ix_t" }, IndexRows(form));
+			}
+		}
+
+		[Fact]
 		public void UpdateStatisticsFillsRowsPagesAndDateAndTheCountersFollowTheTable()
 		{
 			using (Session s = new Session())
@@ -319,7 +383,11 @@ namespace ObbetecManager.Tests
 				Ui.Get<TabControl>(form, "tcTable").SelectedIndex = 2;
 				Assert.Equal("", Ui.Get<Label>(form, "laLastGenerated").Text);
 
-				Ui.Click(form, "butUpdateStatistics_Click");
+				Button update = Ui.Get<Button>(form, "butUpdateStatistics");
+				Rectangle bounds = update.Bounds;
+				bounds.Offset(update.Parent.Location);
+				Assert.True(Ui.Get<TabPage>(form, "tpStatistics").ClientRectangle.Contains(bounds), bounds.ToString());
+				update.PerformClick();
 				Assert.Equal("3", Ui.Get<Label>(form, "laApproxRowsNum").Text);
 				Assert.True(int.Parse(Ui.Get<Label>(form, "laLeafPages").Text) > 0);
 				Assert.True(DateTime.Now - DateTime.Parse(Ui.Get<Label>(form, "laLastGenerated").Text) < TimeSpan.FromMinutes(1));
