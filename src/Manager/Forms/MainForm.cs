@@ -1531,6 +1531,7 @@ namespace Obbetec.Manager.Forms
 		{
 			ClusterForm form = new ClusterForm(cluster, MakeKnownServersList());
 			DialogResult result = form.ShowDialog(this);
+			if(result == DialogResult.OK) _objectView.RefreshInstanceGroupNode(this, cluster);
 		}
 
 		private void newFolderMenuItem_Click(object sender, System.EventArgs e)
