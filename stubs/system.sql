@@ -25,6 +25,7 @@ exception when duplicate_object then null;
 end $$;
 
 create extension if not exists pg_buffercache with schema system;
+create extension if not exists dblink with schema system;
 -- Names compare without regard to case: the views give them as citext, whose operators must be
 -- found whatever the search path is.
 create extension if not exists citext with schema pg_catalog;
@@ -113,6 +114,31 @@ begin
 end
 $$;
 
+-- The members of a cluster share one instance list: set_instances makes list (json of id and
+-- endpoint) this server's own, the row of endpoint e current; send_instances does it on the
+-- server at e (through dblink_exec, which takes a call but not a select), share_instances on
+-- every other member.
+create or replace procedure system.set_instances(list text, e text)
+language sql as $$
+	delete from system.instances;
+	insert into system.instances (id, endpoint, current)
+		select id, endpoint, (endpoint = e)::integer from json_to_recordset(list::json) as x(id integer, endpoint text);
+$$;
+
+create or replace function system.send_instances(e text, list text) returns void
+language sql as $$
+	select system.dblink_exec(format('host=%s port=%s user=postgres dbname=%s', split_part(e, ':', 1),
+		split_part(e, ':', 2), current_database()), format('call system.set_instances(%L, %L)', list, e));
+$$;
+
+create or replace function system.share_instances() returns void
+language plpgsql as $$
+begin
+	perform system.send_instances(endpoint, (select json_agg(json_build_object('id', id, 'endpoint', endpoint))
+		from system.instances)::text) from system.instances where current = 0;
+end
+$$;
+
 -- "alter cluster ( add endpoint 'E' )".
 create or replace function system.add_endpoint(e text) returns void
 language plpgsql as $$
@@ -122,20 +148,25 @@ begin
 	end if;
 	insert into system.instances (id, endpoint, current)
 		select coalesce(max(id), -1) + 1, e, 0 from system.instances;
+	perform system.share_instances();
 end
 $$;
 
--- "alter cluster ( drop instance N )".
+-- "alter cluster ( drop instance N )": the dropped server is given back a list of its own alone.
 create or replace function system.drop_instance(n integer) returns void
 language plpgsql as $$
+declare
+	e text;
 begin
 	if exists (select 1 from system.instances where id = n and current = 1) then
 		raise exception 'instance % is the current instance and cannot be dropped', n;
 	end if;
-	delete from system.instances where id = n;
+	delete from system.instances where id = n returning endpoint into e;
 	if not found then
 		raise exception 'instance % is not in the cluster', n;
 	end if;
+	perform system.send_instances(e, json_build_array(json_build_object('id', 0, 'endpoint', e))::text);
+	perform system.share_instances();
 end
 $$;
 

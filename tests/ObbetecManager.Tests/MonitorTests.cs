@@ -149,22 +149,36 @@ namespace ObbetecManager.Tests
 			Ui.Click(dialog, button);
 		}
 
+		static string[] Texts(TreeNode node)
+		{
+			return node.Nodes.Cast<TreeNode>().Select(child => child.Text).ToArray();
+		}
+
 		[Fact]
-		public void AlterClusterDropsTheRemovedInstance()
+		public void AlterClusterAddsAndDropsASecondServer()
 		{
 			Ui.InstallProgramFiles();
-			MainForm main = StartTests.Start(QueryTests.Tree("localhost"));
-			string other = "127.0.0.1:" + Ui.Port;
+			MainForm main = StartTests.Start(QueryTests.Tree("localhost").Replace("</ServerGroup>",
+				"<Server HostName=\"localhost\" Port=\"" + Ui.Port2 + "\" Index=\"1\" ServerId=\"-1\" IpAddress=\"\" /></ServerGroup>"));
+			string own = "localhost:" + Ui.Port, other = "localhost:" + Ui.Port2;
 			QueryForm query = QueryTests.Open(main);
 			try
 			{
+				// Alter Cluster adds the second server; both Cluster nodes list both at once.
 				TreeNode server = Connect(main);
-				// The same server under another address stands for a second instance.
-				QueryTests.Run(query, "alter cluster (add endpoint '" + other + "')");
-				Select(main, server);
-				Ui.Click(main, "RefreshServerContextMenuItem_Click");
 				TreeNode cluster = Child<InstanceGroup>(server);
-				Assert.Equal(new[] { "localhost:" + Ui.Port, other }, cluster.Nodes.Cast<TreeNode>().Select(node => node.Text));
+				Select(main, cluster);
+				Ui.Steps(dialog =>
+				{
+					Move(dialog, "availableServersList", other, "buttonAdd_Click");
+					Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+				});
+				Ui.Click(main, "AlterClusterContextMenuItem_Click");
+				Assert.Equal(new[] { own, other }, Texts(cluster));
+				TreeNode second = Ui.Get<TreeView>(main, "treeView").Nodes[0].Nodes[1];
+				Select(main, second);
+				Ui.Click(main, "ConnectServerContextMenuItem_Click");
+				Assert.Equal(new[] { own, other }, Texts(Child<InstanceGroup>(second)));
 
 				Select(main, cluster.Nodes[1]);
 				string endpoint = null;
@@ -177,8 +191,8 @@ namespace ObbetecManager.Tests
 				Assert.Equal(other, endpoint);
 
 				// Dropping the server's own instance is refused and the dialog stays open; then the
-				// other instance is dropped.
-				string own = "localhost:" + Ui.Port, refusal = null;
+				// second server is dropped and is left a cluster of its own.
+				string refusal = null;
 				Select(main, cluster);
 				Func<int> steps = Ui.Steps(
 					dialog =>
@@ -196,13 +210,14 @@ namespace ObbetecManager.Tests
 				Ui.Click(main, "AlterClusterContextMenuItem_Click");
 				Assert.Equal(2, steps());
 				Assert.Contains("cannot be dropped", refusal);
-				Select(main, server);
+				Assert.Equal(new[] { own }, Texts(cluster));
+				Select(main, second);
 				Ui.Click(main, "RefreshServerContextMenuItem_Click");
-				Assert.Equal(new[] { "localhost:" + Ui.Port }, Child<InstanceGroup>(server).Nodes.Cast<TreeNode>().Select(node => node.Text));
+				Assert.Equal(new[] { other }, Texts(Child<InstanceGroup>(second)));
 			}
 			finally
 			{
-				QueryTests.Run(query, "delete from system.instances where current = 0");
+				QueryTests.Run(query, "select system.drop_instance(id) from system.instances where current = 0");
 				main.Close();
 			}
 		}

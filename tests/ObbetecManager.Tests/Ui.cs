@@ -20,6 +20,12 @@ namespace ObbetecManager.Tests
 			get { return Convert.ToInt32(Environment.GetEnvironmentVariable("OBBETEC_TEST_PORT") ?? "5990"); }
 		}
 
+		/// <summary>The port of the second stand-in server it started, for the cluster test.</summary>
+		public static int Port2
+		{
+			get { return Convert.ToInt32(Environment.GetEnvironmentVariable("OBBETEC_TEST_PORT2") ?? (Port + 1).ToString()); }
+		}
+
 		/// <summary>The modal form on top (a dialog or a message box), or null.</summary>
 		static Form TopDialog()
 		{
