@@ -221,6 +221,7 @@ namespace Obbetec.DatabaseManager
 				{
 					database.DropProcedure(procedure.ProcedureName);
 					(this.MdiParent as MainForm).RemoveProcedure(procedure);
+					procedure = null;
 				}
 
 				// If the text names another database on the same server, the procedure is created

@@ -44,6 +44,12 @@ namespace ObbetecManager.Tests
 				Assert.Equal("Error parsing procedure text.", message);
 				Assert.Single(s.Database.GetProcedureList());
 				Assert.Single(s.Folder(1).Nodes);
+				Text(form).Text = text.Replace("log values (1)", "no_such_table values (5)");
+				Ui.Answer(DialogResult.OK, m => message = m);
+				Ui.Click(form, "btnCreate_Click"); // dropped, then refused by the server
+				Assert.StartsWith("Error creating procedure.\n", message);
+				Assert.Empty(s.Database.GetProcedureList());
+				Assert.Empty(s.Folder(1).Nodes);
 				Text(form).Text = text.Replace("values (1)", "values (2)");
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
