@@ -159,6 +159,8 @@ namespace Obbetec.DatabaseManager
 
                 // Load data table info.
                 DataTable tableColumns = dataSet.Tables["columns"];
+                // Loaded with the grid unbound, as the indexes are in SetupIndexesGrid.
+                gridColumns.DataSource = null;
                 var tsColumns = tableStructure.Columns;
                 foreach (Column column in tsColumns)
                 {
@@ -175,6 +177,7 @@ namespace Obbetec.DatabaseManager
 
                     tableColumns.Rows.Add(row);
                 }
+                gridColumns.DataSource = tableColumns;
 
                 tableColumns.RowChanged += new DataRowChangeEventHandler(ColumnsRowChanged);
                 tableColumns.RowDeleting += new DataRowChangeEventHandler(ColumnsRowDeleting);

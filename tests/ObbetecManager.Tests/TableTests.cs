@@ -316,6 +316,19 @@ namespace ObbetecManager.Tests
 			}
 		}
 
+		/// <summary>Types an int column's name into the current row of the columns grid, and leaves the row.</summary>
+		static void TypeColumn(DataGrid columns, string name)
+		{
+			GridColumnStylesCollection styles = columns.TableStyles[0].GridColumnStyles;
+			int row = columns.CurrentCell.RowNumber;
+			((DataGridTextBoxColumn)styles[0]).TextBox.Text = name;
+			columns.CurrentCell = new DataGridCell(row, 1);
+			ComboBox type = ((DataGridComboBoxColumn)styles[1]).ComboBox;
+			type.SelectedItem = "int";
+			Ui.Call(type, "OnSelectionChangeCommitted", EventArgs.Empty);
+			columns.CurrentCell = new DataGridCell(row + 1, 0);
+		}
+
 		[Fact]
 		public void TheGridsShowTheFirstIndexAndColumnAndEditChangesAnAddedIndex()
 		{
@@ -326,21 +339,26 @@ namespace ObbetecManager.Tests
 				TableForm form = s.Open("one");
 				IndexesPage(form);
 				Assert.Equal(new[] { "pk_one" }, IndexRows(form));
+				// its one column's row, and Down from it to the new row, where a column is typed
+				DataGrid columns = Ui.Get<DataGrid>(form, "gridColumns");
+				Ui.Get<TabControl>(form, "tcTable").SelectedIndex = 0;
+				columns.Focus();
+				columns.CurrentCell = new DataGridCell(0, 0);
+				Ui.Call(columns, "ProcessGridKey", new KeyEventArgs(Keys.Down));
+				TypeColumn(columns, "note");
+				Ui.Click(form, "butCreate_Click");
+				form.Close();
+				form = s.Open("one");
+				Assert.Equal(new object[] { "a", "note" }, Column(Grid(form, "columns"), "name"));
 				form.Close();
 
 				// a new table's first column, clicked and typed into its grid
 				form = s.New();
 				Ui.Get<TextBox>(form, "editTableName").Text = "t";
-				DataGrid columns = Ui.Get<DataGrid>(form, "gridColumns");
-				GridColumnStylesCollection styles = columns.TableStyles[0].GridColumnStyles;
+				columns = Ui.Get<DataGrid>(form, "gridColumns");
 				columns.Focus();
 				columns.CurrentCell = new DataGridCell(0, 0);
-				((DataGridTextBoxColumn)styles[0]).TextBox.Text = "a";
-				columns.CurrentCell = new DataGridCell(0, 1);
-				ComboBox type = ((DataGridComboBoxColumn)styles[1]).ComboBox;
-				type.SelectedItem = "int";
-				Ui.Call(type, "OnSelectionChangeCommitted", EventArgs.Empty);
-				columns.CurrentCell = new DataGridCell(1, 0);
+				TypeColumn(columns, "a");
 				Assert.Equal("a", columns[0, 0]);
 
 				AddIndex(form, "pk_t", Index.IndexTypes.PrimaryKey, true, "a");
