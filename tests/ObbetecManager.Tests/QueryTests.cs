@@ -305,6 +305,29 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
+		public void MaximizedWindowLeavesTheMenuBarWhoseQueryMenuExecutes()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(Tree("localhost"));
+			try
+			{
+				QueryForm query = Open(main);
+				System.Drawing.Size client = main.ClientSize;
+				query.WindowState = FormWindowState.Maximized;
+				Application.DoEvents();
+				Assert.Equal(client, main.ClientSize); // the menu bar keeps its height above the client area
+				Editor(query).Document.Text = "select 7 as n";
+				ClickQueryMenu(main, "&Execute Query");
+				Ui.WaitFor(() => Ui.Get<object>(query, "asyncReader") == null);
+				Assert.Equal(7, Results(query).Rows[0]["n"]);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
 		public void MissingSyntaxFileAndRefusedStatementLeaveTheWindowWorking()
 		{
 			Ui.InstallProgramFiles();

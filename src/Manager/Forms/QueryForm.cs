@@ -1248,7 +1248,6 @@ namespace Obbetec.Manager.Forms
             this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.KeyPreview = true;
-            this.MainMenuStrip = this.menuQuery;
             this.Menu = this.queryMenu;
             this.Name = "QueryForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.WindowsDefaultBounds;
