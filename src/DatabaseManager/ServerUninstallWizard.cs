@@ -170,7 +170,7 @@ namespace Obbetec.DatabaseManager
             // aborts itself, so no process is started.
             if (this.serverExecutable == string.Empty) 
             {
-                SetFinishMessage(false,	"Unknown path to the server executable.");
+                Invoke(new Action<bool, string>(SetFinishMessage), false, "Unknown path to the server executable.");
                 theTask.Abort();
             }
 
@@ -188,12 +188,18 @@ namespace Obbetec.DatabaseManager
             ProcessStartInfo ps = new ProcessStartInfo(this.serverExecutable, paramsString);
             ps.CreateNoWindow = true;
             ps.WindowStyle = ProcessWindowStyle.Hidden;
+            ps.UseShellExecute = false;
+            ps.RedirectStandardError = true;
             p.StartInfo = ps;
             p.Start();
+            string error = p.StandardError.ReadToEnd();
             // Blocks this worker thread until the server program exits. The thread then stops, and
-            // timer_Tick picks that up. The exit code is not read, so the finish page keeps the
-            // success text set in OnLoad.
+            // timer_Tick picks that up. On exit code 0 the finish page keeps the success text set
+            // in OnLoad; any other code puts the program's error output there as a failure.
             p.WaitForExit();
+            if (p.ExitCode != 0)
+                Invoke(new Action<bool, string>(SetFinishMessage), false, error);
+            p.Dispose();
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace ObbetecManager.Tests
 				Registry.LocalMachine.DeleteSubKeyTree(key, false);
 		}
 
-		static string Script()
+		internal static string Script()
 		{
 			string dir = Path.GetDirectoryName(new Uri(typeof(InstallTests).Assembly.CodeBase).LocalPath);
 			while (!File.Exists(Path.Combine(dir, "stubs/obbetec-server")))
@@ -216,6 +216,11 @@ namespace ObbetecManager.Tests
 				Answer(text);
 				Ui.Call(form, "UninstallServer", node);
 				Assert.Equal("Uninstallation Failed: Unknown path to the server executable.", text[0]);
+				// the executable refuses it (the server was registered by hand: no node id), and the node stays
+				Executable = Script();
+				Answer(text);
+				Ui.Call(form, "UninstallServer", node);
+				Assert.StartsWith("Uninstallation Failed: obbetec-server: no endpoint", text[0]);
 
 				// run by a user who is not root (effective uid nobody), neither wizard opens
 				Assert.Equal(0, seteuid(65534));
