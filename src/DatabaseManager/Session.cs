@@ -166,11 +166,14 @@ namespace Obbetec.DatabaseManager
 			{
 				DataTable info = Obbetec.Manager.Data.DataClass.Select(_sessions.Server.Connection_v2,commandText);
 
-				// With no rows the default struct is returned: null strings, zero counts, Pending,
+				// With no rows, or the cluster aggregate's one all-null row of a session that has
+				// ended, the default struct is returned: null strings, zero counts, Pending,
 				// UNKNOWN, READ_COMMITED and autoCommit false.
-				if (info.Rows.Count > 0)
+				if (info.Rows.Count > 0 && info.Rows[0]["running_state"] != DBNull.Value)
 				{
 					DataRow row = info.Rows[0];
+					if (info.Columns.Contains("instance_id"))
+						sessInfo.instanceID = Convert.ToInt32(row["instance_id"]);
 					sessInfo.sessionID = row["id"].ToString();
 					// Convert throws on DBNull, so the numeric columns must not be null.
 					sessInfo.runningState = (RunningState)Convert.ToInt32(row["running_state"]);
