@@ -152,7 +152,8 @@ begin
 end
 $$;
 
--- "alter cluster ( drop instance N )": the dropped server is given back a list of its own alone.
+-- "alter cluster ( drop instance N )": the dropped server is given back a list of its own alone
+-- (one that is down is dropped all the same, and not told).
 create or replace function system.drop_instance(n integer) returns void
 language plpgsql as $$
 declare
@@ -165,7 +166,11 @@ begin
 	if not found then
 		raise exception 'instance % is not in the cluster', n;
 	end if;
-	perform system.send_instances(e, json_build_array(json_build_object('id', 0, 'endpoint', e))::text);
+	begin
+		perform system.send_instances(e, json_build_array(json_build_object('id', 0, 'endpoint', e))::text);
+	exception when sqlclient_unable_to_establish_sqlconnection then
+		null;
+	end;
 	perform system.share_instances();
 end
 $$;

@@ -293,8 +293,9 @@ namespace Obbetec.DatabaseManager
 
 		/// <summary>
 		/// Compares the cluster's starting members with the list now shown. A starting member
-		/// missing from the list becomes a drop by instance number, and a listed server that was
-		/// not a starting member becomes an add by endpoint. Two drops of instances 2 and 5 give
+		/// missing from the list becomes a drop by the instance number this server lists for it
+		/// (no query to that member, which may be down), and a listed server that was not a
+		/// starting member becomes an add by endpoint. Two drops of instances 2 and 5 give
 		/// "alter cluster ( drop instance 2,  drop instance 5)". When nothing differs, no statement
 		/// is sent and the dialog still closes with OK.
 		/// </summary>
@@ -307,7 +308,7 @@ namespace Obbetec.DatabaseManager
 				{
 					if(validateStatement != string.Empty)
 						validateStatement += ", ";
-					validateStatement = string.Format("{0} drop instance {1}", validateStatement, server.MyInstance);
+					validateStatement = string.Format("{0} drop instance {1}", validateStatement, server.InstanceId);
 				}
 			}
 			foreach(Obbetec.Data.Server server in clusterServersList.Items)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using Obbetec.DatabaseManager;
@@ -81,6 +82,11 @@ namespace ObbetecManager.Tests
 				string secondId = QueryTests.Results(second).Rows[0][0].ToString();
 				Ui.Call(form, "lvSessions_KeyDown", sessionList, new KeyEventArgs(Keys.F5));
 				Assert.NotNull(Item(sessionList, secondId));
+
+				// The server-wide details of a session that has ended since are the defaults.
+				Session ended = Ui.Get<SessionList>(DoubleClick(main, Child<Monitor>(server).Nodes[0]), "_sessions").SessionByID(id);
+				query.Close();
+				Ui.WaitFor(() => ended.SessionInfo().sessionID == null);
 			}
 			finally
 			{
@@ -214,10 +220,30 @@ namespace ObbetecManager.Tests
 				Select(main, second);
 				Ui.Click(main, "RefreshServerContextMenuItem_Click");
 				Assert.Equal(new[] { other }, Texts(Child<InstanceGroup>(second)));
+
+				// Added again, the second server is stopped and then dropped all the same.
+				Select(main, cluster);
+				Ui.Steps(dialog =>
+				{
+					Move(dialog, "availableServersList", other, "buttonAdd_Click");
+					Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+				});
+				Ui.Click(main, "AlterClusterContextMenuItem_Click");
+				Process.Start(InstallTests.Script(), "stop " + Ui.Port2).WaitForExit();
+				Select(main, cluster);
+				Ui.Steps(dialog =>
+				{
+					Move(dialog, "clusterServersList", other, "buttonRemove_Click");
+					Ui.Get<Button>(dialog, "buttonAlter").PerformClick();
+				});
+				Ui.Click(main, "AlterClusterContextMenuItem_Click");
+				Assert.Equal(new[] { own }, Texts(cluster));
 			}
 			finally
 			{
+				Process.Start(InstallTests.Script(), "start " + Ui.Port2).WaitForExit();
 				QueryTests.Run(query, "select system.drop_instance(id) from system.instances where current = 0");
+				QueryTests.Run(query, string.Format("select system.send_instances('{0}', '[{{\"id\": 0, \"endpoint\": \"{0}\"}}]')", other));
 				main.Close();
 			}
 		}
