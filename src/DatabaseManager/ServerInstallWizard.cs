@@ -249,7 +249,7 @@ namespace Obbetec.DatabaseManager
         {
             if (this.serverExecutable == string.Empty)
             {
-                SetFinishMessage(false, "Unknown path to the server executable.");
+                Invoke(new Action<bool, string>(SetFinishMessage), false, "Unknown path to the server executable.");
                 return;
             }
             try
@@ -264,13 +264,13 @@ namespace Obbetec.DatabaseManager
                 string error = p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 if (p.ExitCode == 0)
-                    SetFinishMessage(true, string.Empty);
+                    Invoke(new Action<bool, string>(SetFinishMessage), true, string.Empty);
                 else
-                    SetFinishMessage(false, error);
+                    Invoke(new Action<bool, string>(SetFinishMessage), false, error);
             }
             catch (Exception ex)
             {
-                SetFinishMessage(false, ex.Message);
+                Invoke(new Action<bool, string>(SetFinishMessage), false, ex.Message);
             }
         }
 

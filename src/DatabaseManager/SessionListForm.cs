@@ -681,7 +681,7 @@ namespace Obbetec.DatabaseManager
             laTransactionIsolationLevel.Text = si.transactionIsolationLevel.ToString();
             laAutoCommit.Text = si.autoCommit.ToString();
             laLocks.Text = si.locks.ToString();
-            laBlockedByTransaction.Text = si.blockedByTransactionID.ToString();
+            laBlockedByTransaction.Text = si.blockedByTransactionID;
             laDiskReads.Text = si.diskPages.ToString();
             laMemoryReads.Text = si.memoryPages.ToString();
             txtErrorMessage.Text = si.errorMessage;
