@@ -191,7 +191,15 @@ namespace Obbetec.DatabaseManager
             ps.UseShellExecute = false;
             ps.RedirectStandardError = true;
             p.StartInfo = ps;
-            p.Start();
+            try
+            {
+                p.Start();
+            }
+            catch (Exception ex)
+            {
+                Invoke(new Action<bool, string>(SetFinishMessage), false, ex.Message);
+                return;
+            }
             string error = p.StandardError.ReadToEnd();
             // Blocks this worker thread until the server program exits. The thread then stops, and
             // timer_Tick picks that up. On exit code 0 the finish page keeps the success text set

@@ -221,6 +221,11 @@ namespace ObbetecManager.Tests
 				Answer(text);
 				Ui.Call(form, "UninstallServer", node);
 				Assert.StartsWith("Uninstallation Failed: obbetec-server: no endpoint", text[0]);
+				// an executable path that names no file
+				Executable = Script() + ".missing";
+				Answer(text);
+				Ui.Call(form, "UninstallServer", node);
+				Assert.StartsWith("Uninstallation Failed: ", text[0]);
 
 				// run by a user who is not root (effective uid nobody), neither wizard opens
 				Assert.Equal(0, seteuid(65534));
