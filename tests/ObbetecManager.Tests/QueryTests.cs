@@ -81,22 +81,30 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
-		public void BlankHostNameIsRefusedAndTheConnectDialogStaysOpen()
+		public void BlankHostNameAndBadPortAreRefusedAndTheConnectDialogStaysOpen()
 		{
 			MainForm main = StartTests.Start(Tree("localhost"));
 			try
 			{
-				string warning = null;
+				string warning = null, portWarning = null;
 				Func<int> steps = Ui.Steps(
 					dialog =>
 					{
 						Ui.Answer(DialogResult.OK, text => warning = text);
 						Ui.Get<Button>(dialog, "btnOk").PerformClick();
 					},
+					dialog =>
+					{
+						Ui.Get<ComboBox>(dialog, "comboHostName").Text = "localhost";
+						Ui.Get<TextBox>(dialog, "editPort").Text = "99999999999";
+						Ui.Answer(DialogResult.OK, text => portWarning = text);
+						Ui.Get<Button>(dialog, "btnOk").PerformClick();
+					},
 					dialog => dialog.DialogResult = DialogResult.Cancel);
 				Ui.Click(main, "NewQueryMenuItem_Click");
-				Assert.Equal(2, steps());
+				Assert.Equal(3, steps());
 				Assert.Equal("Host name can not be blank.", warning);
+				Assert.Equal("Port number is not valid.", portWarning);
 				Assert.Empty(main.MdiChildren);
 			}
 			finally
@@ -128,6 +136,15 @@ namespace ObbetecManager.Tests
 				Assert.Equal(new object[] { 2, "two" }, Results(query).Rows[1].ItemArray);
 				Assert.Equal("2 row(s)", Status(query, "rowsPanel"));
 				Assert.Equal("two", Ui.Get<DataGrid>(query, "dataGrid")[1, 1]);
+
+				// The chosen database, last in the list, is dropped: the list shrinks below the choice.
+				Run(query, "drop schema if exists zzqdrop; create schema zzqdrop");
+				Ui.Click(query, "toolComboDatabase_DropDown");
+				databases.SelectedIndex = databases.Items.Count - 1;
+				Assert.Equal("zzqdrop", databases.SelectedItem);
+				Run(query, "drop schema zzqdrop");
+				Ui.Click(query, "toolComboDatabase_DropDown");
+				Assert.Equal(databases.Items.Count - 1, databases.SelectedIndex);
 			}
 			finally
 			{
@@ -177,6 +194,12 @@ namespace ObbetecManager.Tests
 				AnswerFile(query, "openFileDialog", file + ".sql");
 				Ui.Click(query, "OpenQueryScriptMenuItem_Click");
 				Assert.Equal(text.Replace("\n", "\r\n"), Editor(query).Document.Text);
+
+				Run(query, "select '' as e, null as n, 'x' as x");
+				File.Delete(file + ".txt");
+				AnswerFile(query, "saveFileDialog", file + ".txt");
+				Ui.Click(query, "SaveResultsMenuItem_Click");
+				Assert.Equal("\t\tx\n", File.ReadAllText(file + ".txt").Replace("\r\n", "\n"));
 			}
 			finally
 			{
@@ -216,6 +239,30 @@ namespace ObbetecManager.Tests
 				Run(query, "select id from tx");
 				Assert.Equal(1, Results(query).Rows.Count);
 				Assert.Equal(1, Results(query).Rows[0][0]);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void AutoCommitOffStopsTheStatementWhenItsTransactionCannotBegin()
+		{
+			Ui.InstallProgramFiles();
+			MainForm main = StartTests.Start(Tree("localhost"));
+			try
+			{
+				QueryForm query = Open(main);
+				Run(query, "begin"); // a transaction the window does not know of
+				Ui.OnNextDialog(dialog =>
+				{
+					Ui.Get<CheckBox>(dialog, "checkAutoCommit").Checked = false;
+					Ui.Get<Button>(dialog, "buttonOk").PerformClick();
+				});
+				Ui.Click(query, "toolCommandProperties_Click");
+				Assert.StartsWith("A transaction is already in progress", Run(query, "select 1"));
+				Assert.Equal("0 row(s)", Status(query, "rowsPanel"));
 			}
 			finally
 			{

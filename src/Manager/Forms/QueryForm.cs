@@ -183,8 +183,13 @@ namespace Obbetec.Manager.Forms
             {
                 connection.Open();
                 // A transaction is started before the command runs so that, with auto-commit off,
-                // the statement executes inside it; with auto-commit on this does nothing.
+                // the statement executes inside it; with auto-commit on this does nothing. When it
+                // could not be started, the statement does not run and its error is shown.
                 TransactionBegin();
+                if (!autoCommit && transaction == null)
+                {
+                    throw new InvalidOperationException(messages.Text);
+                }
                 // The window handle is passed so the command can post WM_ASYNC_EXECUTE_DONE or
                 // WM_ASYNC_EXECUTE_ERROR back to WndProc; the method returns before the query
                 // finishes.
@@ -332,14 +337,13 @@ namespace Obbetec.Manager.Forms
                         dataSet.Tables.Add(new DataTable());
                         try
                         {
-                            // A read failure partway through is swallowed, so the grid shows
-                            // whatever rows were filled before it and the count reflects only
-                            // those.
+                            // A read failure partway through leaves the rows filled before it in
+                            // the grid, and its message is shown instead of the row count.
                             adapter.Fill(dataSet.Tables[0], asyncReader);
                         }
-                        catch (Exception)
+                        catch (Exception e)
                         {
-                            ;
+                            asyncExecuteMessage = e.Message;
                         }
                         asyncReader.Close();
                         asyncReader = null;
@@ -349,8 +353,15 @@ namespace Obbetec.Manager.Forms
                         // count reported by the server for updates.
                         affectedRows = dataSet.Tables[0].Rows.Count;
                     }
-                    asyncExecuteMessage = String.Format("{0} row(s) affected", affectedRows);
-                    SwitchToPage(resultsPage);
+                    if (asyncExecuteMessage == String.Empty)
+                    {
+                        asyncExecuteMessage = String.Format("{0} row(s) affected", affectedRows);
+                        SwitchToPage(resultsPage);
+                    }
+                    else
+                    {
+                        SwitchToPage(messagesPage);
+                    }
                 }
                 else
                 {
@@ -410,8 +421,8 @@ namespace Obbetec.Manager.Forms
 
         private void UpdateDatabaseList()
         {
-            // The selection index is kept across the refill; a list that shrinks below it would
-            // make the restored index invalid.
+            // The selection index is kept across the refill; a list that shrinks below it gets its
+            // last entry selected.
             int selectedIndex = toolComboDatabase.SelectedIndex;
             if (selectedIndex < 0)
             {
@@ -444,7 +455,7 @@ namespace Obbetec.Manager.Forms
             {
                 connection.Close();
             }
-            toolComboDatabase.SelectedIndex = selectedIndex;
+            toolComboDatabase.SelectedIndex = Math.Min(selectedIndex, toolComboDatabase.Items.Count - 1);
         }
 
         private void SwitchToPage(TabPage page)
@@ -500,8 +511,8 @@ namespace Obbetec.Manager.Forms
 
         private void ChangeConnectionInstance(int newInstance)
         {
-            // The old instance is restored if reconnecting fails, although the connection string
-            // may already hold the new one.
+            // The old instance, and the connection string made from it, are restored if
+            // reconnecting fails.
             int oldInstance = instance;
             try
             {
@@ -516,6 +527,8 @@ namespace Obbetec.Manager.Forms
             catch (Exception e)
             {
                 instance = oldInstance;
+                connection.Close();
+                connection.ConnectionString = BuildConnectionString();
                 messages.Text = e.Message;
                 SwitchToPage(messagesPage);
             }
@@ -1526,10 +1539,9 @@ namespace Obbetec.Manager.Forms
                 buf.Remove(0, buf.Length);
                 for (int i = 0; i < n; ++i) {
                     // A tab goes before each value after the first, so rows have no leading or
-                    // trailing tab; a row whose first values are empty strings starts its
-                    // separators late, shifting columns. For three columns "a", "b", "c" the line
-                    // is "a\tb\tc".
-                    if (buf.Length > 0) {
+                    // trailing tab, even where the first values are empty. For three columns "a",
+                    // "b", "c" the line is "a\tb\tc".
+                    if (i > 0) {
                         buf.Append('\x0009');
                     }
                     buf.Append(row[i].ToString());

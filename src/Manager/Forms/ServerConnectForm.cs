@@ -36,8 +36,8 @@ namespace Obbetec.Manager.Forms
 		{
 			get
 			{
-				// Convert.ToInt32 throws on non-numeric or out-of-range text. Only blank text is
-				// replaced with the default.
+				// Convert.ToInt32 throws on non-numeric or out-of-range text, which OK refuses. Blank
+				// text is replaced with the default.
 				return Convert.ToInt32( editPort.Text );
 			}
 		}
@@ -155,10 +155,10 @@ namespace Obbetec.Manager.Forms
 
 		private void btnOk_Click( object sender, System.EventArgs e )
 		{
-			// Port validation runs even when the host name is blank, so a blank port is reset to
-			// the default while the dialog stays open.
-			ValidateHostName();
-			ValidatePortNumber();
+			// Port validation runs first, even when the host name is blank, so a blank port is reset
+			// to the default while the dialog stays open; a port that is not a number keeps it open.
+			if( ValidatePortNumber() )
+				ValidateHostName();
 		}
 
 
@@ -176,12 +176,20 @@ namespace Obbetec.Manager.Forms
 		}
 
 
-		private void ValidatePortNumber()
+		private bool ValidatePortNumber()
 		{
 			if( editPort.Text.Length == 0 )
 			{
 				editPort.Text = Convert.ToString( Obbetec.DatabaseManager.Globals.DefaultPortNumber );
 			}
+			int port;
+			if( !int.TryParse( editPort.Text, out port ) )
+			{
+				Obbetec.DatabaseManager.Globals.ShowWarningMessage( this, "Port number is not valid." );
+				editPort.Select();
+				return false;
+			}
+			return true;
 		}
 
 
