@@ -185,6 +185,15 @@ namespace ObbetecManager.Tests
 		}
 
 		[Fact]
+		public void UninstallingAServerWhoseNameDoesNotResolveOffersRemoval()
+		{
+			Start(Group("Prod", 0, 1).Replace("localhost", "gone.invalid"));
+			Answer(DialogResult.No);
+			Menu(tree.Nodes[0].Nodes[0], "UninstallServerContextMenuItem_Click");
+			Assert.Equal(new[] { Obbetec.Manager.Properties.Resources.UninstallRemoteServer }, messages);
+		}
+
+		[Fact]
 		public void ExpandingAServerConnectsItAndDisconnectRemovesTheCluster()
 		{
 			Start(Group("Prod", 0, Ui.Port));

@@ -1111,6 +1111,7 @@ namespace Obbetec.Manager.Forms
 				node.Text = text;
 				// change node color to indicate no connection
 				node.ForeColor = Color.Red;	  
+				success = false;
 			}
 			finally
 			{
@@ -1478,8 +1479,16 @@ namespace Obbetec.Manager.Forms
 
 		private bool CheckForLocalServer(Server server)
 		{
-			// get ip addresses for the server host
-			IPHostEntry entry = Dns.GetHostEntry(server.HostName);
+			// get ip addresses for the server host; a name that does not resolve is not local
+			IPHostEntry entry;
+			try
+			{
+				entry = Dns.GetHostEntry(server.HostName);
+			}
+			catch(System.Net.Sockets.SocketException)
+			{
+				return false;
+			}
 			bool isLocal = false;
 			// load registry settings
 			RegistryKey cobraRoot = Registry.LocalMachine;			
