@@ -205,6 +205,7 @@ namespace Obbetec.Manager.Forms
 			dlg.Filter = "All files|*.*";
 			if (dlg.ShowDialog(this) == DialogResult.OK)
 				fileNameEdit.Text = dlg.FileName;
+			dlg.Dispose();
 		}
 	}
 }

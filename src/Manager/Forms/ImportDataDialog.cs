@@ -257,6 +257,7 @@ namespace Obbetec.Manager.Forms
 			// The text box keeps its current text unless the user confirms a file.
 			if (dlg.ShowDialog(this) == DialogResult.OK)
 				fileNameEdit.Text = dlg.FileName;
+			dlg.Dispose();
 		}
 	}
 }
