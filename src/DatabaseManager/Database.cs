@@ -151,8 +151,8 @@ namespace Obbetec.DatabaseManager
 		public void DropProcedure(string procedureName)
 		{
 			string statement = string.Format(
-				"DROP PROCEDURE {0}.{1}", 
-				this.databaseName, procedureName);
+				"DROP PROCEDURE [{0}].[{1}]", 
+				this.databaseName.Replace("]", "]]"), procedureName.Replace("]", "]]"));
 
 			try
 			{
@@ -167,8 +167,8 @@ namespace Obbetec.DatabaseManager
 		public void DropTable(string tableName)
 		{
 			string statement = string.Format(
-				"DROP TABLE {0}.{1}", 
-				this.databaseName, tableName);
+				"DROP TABLE [{0}].[{1}]", 
+				this.databaseName.Replace("]", "]]"), tableName.Replace("]", "]]"));
 
 			try
 			{

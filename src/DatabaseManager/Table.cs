@@ -96,9 +96,9 @@ namespace Obbetec.DatabaseManager
 
 		public void UpdateStatistics()
 		{
-            // Runs in the context of the owning database. Both names go into the statement as they
-            // are.
-            string sSql = string.Format("use {0} gen stats for table {1}", _db.DatabaseName, _name);
+            // Runs in the context of the owning database. Both names go into the statement quoted,
+            // "]" doubled.
+            string sSql = string.Format("use [{0}] gen stats for table [{1}]", _db.DatabaseName.Replace("]", "]]"), _name.Replace("]", "]]"));
 			DataClass.Execute(_db.DatabaseServer.Connection_v2, sSql);
 		}
 
@@ -117,7 +117,8 @@ namespace Obbetec.DatabaseManager
 				"  sum(file_size) size " +
 				"from system.mtables where id = {0}", _id );
 			DataTable dt = DataClass.Select(_db.DatabaseServer.Connection_v2, sSql);
-			if(dt.Rows.Count > 0)
+			// With no rows to sum the one row the query gives holds nulls; the counters stay zero.
+			if(dt.Rows.Count > 0 && dt.Rows[0]["inserts"] != DBNull.Value)
 			{
 				DataRow rd = dt.Rows[0];
 				// Convert.ToInt32 rounds a fractional average to the nearest even integer, so 72.5

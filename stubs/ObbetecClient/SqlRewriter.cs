@@ -20,7 +20,7 @@ namespace Obbetec.Data.ObbetecClient
 		const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
 		const string Name = @"(?:""(?:[^""]|"""")*""|[\w$]+)(?:\.(?:""(?:[^""]|"""")*""|[\w$]+))?";
 
-		static readonly Regex UseRe = new Regex(@"^\s*use\s+(" + Name + @"|\[[^\]]*\])(?=[\s;]|$)\s*;?", Options);
+		static readonly Regex UseRe = new Regex(@"^\s*use\s+(" + Name + @"|\[(?:[^\]]|\]\])*\])(?=[\s;]|$)\s*;?", Options);
 		static readonly Regex ProcedureRe = new Regex(@"^\s*create\s+procedure\s+(" + Name + @"|\[[^\]]*\])\s*(?:\(\s*\))?\s*begin\b(.*)\bend\s*;?\s*$", Options);
 		static readonly Regex TemplateBodyRe = new Regex(@"^\r?\n\t--\r?\n(.*?)\r?\n\t--\r?\n$", RegexOptions.Singleline);
 		static readonly Regex CreateTableRe = new Regex(@"^\s*create\s+table\s+(" + Name + @")\s*\((.*)\)\s*;?\s*$", Options);
@@ -31,7 +31,7 @@ namespace Obbetec.Data.ObbetecClient
 		static readonly Regex ClusterRe = new Regex(@"^\s*alter\s+cluster\s*\((.*)\)\s*;?\s*$", Options);
 		static readonly Regex DropInstanceRe = new Regex(@"^drop\s+instance\s+(-?\d+)$", Options);
 		static readonly Regex AddEndpointRe = new Regex(@"^add\s+endpoint\s+'((?:[^']|'')*)'$", Options);
-		static readonly Regex BracketRe = new Regex(@"(?<![\w\])$])\[([A-Za-z_][^\]\r\n]*)\]");
+		static readonly Regex BracketRe = new Regex(@"(?<![\w\])$])\[([A-Za-z_](?:[^\]\r\n]|\]\])*)\]");
 		static readonly Regex ArrayBeforeRe = new Regex(@"\barray\s*$", RegexOptions.IgnoreCase);
 		static readonly Regex CountRe = new Regex(@"\bcount\s*\(\s*\)", RegexOptions.IgnoreCase);
 		static readonly Regex TokenRe = new Regex(@"'(?:[^']|'')*'|""(?:[^""]|"""")*""|[\w$.]+|\S");
@@ -62,7 +62,8 @@ namespace Obbetec.Data.ObbetecClient
 		}
 
 		/// <summary>
-		/// [name] becomes a quoted lower case identifier and count() count(*), outside quotes.
+		/// [name] ("]]" in it for "]") becomes a quoted lower case identifier and count() count(*),
+		/// outside quotes.
 		/// </summary>
 		public static string Generic(string text)
 		{
@@ -72,6 +73,12 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				char c = text[i];
 				int end = -1;
+				Match bracket;
+				if (c == '[' && (bracket = BracketRe.Match(text, i)).Success && bracket.Index == i)
+				{
+					i += bracket.Length; // a [name] is one, whatever quotes it holds
+					continue;
+				}
 				if (c == '\'' || c == '"')
 				{
 					end = text.IndexOf(c, i + 1);
@@ -102,7 +109,7 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				if (ArrayBeforeRe.IsMatch(part.Substring(0, m.Index)))
 					return m.Value;
-				return Quote(m.Groups[1].Value);
+				return Quote(m.Groups[1].Value.Replace("]]", "]"));
 			});
 		}
 
