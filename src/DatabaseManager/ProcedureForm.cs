@@ -199,6 +199,7 @@ namespace Obbetec.DatabaseManager
 		private void btnCreate_Click(object sender, System.EventArgs e)
 		{
 			string procSql = procedureEditor.Document.Text;
+			Procedure oldProcedure = procedure;
 
 			string procName = "";
 			string databaseName = "";
@@ -245,6 +246,15 @@ namespace Obbetec.DatabaseManager
 			}
 			catch(System.Runtime.InteropServices.COMException ex)
 			{
+				// A refused create puts the dropped procedure back, in the template's form.
+				if(procedure == null && oldProcedure != null)
+				{
+					database = oldProcedure.ProcedureDatabase;
+					procedure = database.CreateProcedure(oldProcedure.ProcedureName, string.Format(
+						"use {0}\n\ncreate procedure {1}\nbegin\n\t--\n{2}\n\t--\nend\n",
+						database.DatabaseName, oldProcedure.ProcedureName, oldProcedure.ProcedureSql));
+					(this.MdiParent as MainForm).AppendProcedure(procedure);
+				}
 				string errorMessage = "Error creating procedure.\n" + ex.Message;
 				MessageBox.Show(this, errorMessage, Globals.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}

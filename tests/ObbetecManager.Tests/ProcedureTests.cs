@@ -46,10 +46,10 @@ namespace ObbetecManager.Tests
 				Assert.Single(s.Folder(1).Nodes);
 				Text(form).Text = text.Replace("log values (1)", "no_such_table values (5)");
 				Ui.Answer(DialogResult.OK, m => message = m);
-				Ui.Click(form, "btnCreate_Click"); // dropped, then refused by the server
+				Ui.Click(form, "btnCreate_Click"); // dropped, refused by the server, put back
 				Assert.StartsWith("Error creating procedure.\n", message);
-				Assert.Empty(s.Database.GetProcedureList());
-				Assert.Empty(s.Folder(1).Nodes);
+				Assert.Contains("values (1)", s.Database.GetProcedureList().Cast<Procedure>().Single().ProcedureSql);
+				Assert.Single(s.Folder(1).Nodes);
 				Text(form).Text = text.Replace("values (1)", "values (2)");
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
@@ -63,6 +63,10 @@ namespace ObbetecManager.Tests
 				Ui.Answer(DialogResult.Yes);
 				s.Menu(node, "DropProcedureContextMenuItem_Click");
 				Assert.Empty(s.Folder(1).Nodes);
+				Assert.Empty(s.Database.GetProcedureList());
+
+				s.Sql("create procedure \"the user's p\"() language sql as 'delete from log'");
+				s.Database.DropProcedure("the user's p");
 				Assert.Empty(s.Database.GetProcedureList());
 			}
 		}
