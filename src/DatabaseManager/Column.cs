@@ -45,7 +45,7 @@ namespace Obbetec.DatabaseManager
 		}
 		public string ColumnType
 		{
-			get	{ return TypeById(currentState.type).ToLower();}
+			get	{ return (TypeById(currentState.type) ?? "").ToLower();}
 			set {currentState.type = TypeByName(value);}
 		}
 		public bool ColumnNullable
@@ -100,7 +100,7 @@ namespace Obbetec.DatabaseManager
 
 		/// <summary>
 		/// Matching ignores case, so "varchar" gives VarChar (8). An unknown name gives 0, which is
-		/// not a defined member.
+		/// not a defined member; ColumnType then reads "".
 		/// </summary>
 		public static ColumnTypes TypeByName(string typeName)
 		{

@@ -199,7 +199,7 @@ namespace Obbetec.DatabaseManager
 				{
 					if(drop != string.Empty)
 						drop += ",\n";
-					drop += string.Format("drop [{0}]", column.ColumnName);
+					drop += string.Format("drop [{0}]", column.OriginalName);
 				}
 				else if(column.Modified == Column.ModifiedFlags.Modified)
 				{

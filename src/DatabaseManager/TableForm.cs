@@ -249,9 +249,8 @@ namespace Obbetec.DatabaseManager
         }
 
         /// <summary>
-        /// Grid row N and tableStructure.Indexes[N] describe the same index only while both lists
-        /// keep the same order. ShowParentIndexInfo and ShowChildIndexesInfo index the structure by
-        /// the grid row number.
+        /// The grid rows follow tableStructure.Indexes in order; a dropped index keeps its place in
+        /// the structure but loses its row, so the row's name, not its number, finds the index.
         /// </summary>
         private void LoadIndexesTable()
         {
@@ -1232,8 +1231,15 @@ namespace Obbetec.DatabaseManager
             sql = "SELECT name FROM system.systables WHERE id = {0} AND catalog_id = {1}";
             sql = string.Format(sql, tableId, dbId);
             command = new ObbetecCommand(sql, connection);
-            string result = (string)command.ExecuteScalar();
-            connection.Close();
+            string result;
+            try
+            {
+                result = (string)command.ExecuteScalar();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return result;
         }
 
@@ -1283,8 +1289,8 @@ namespace Obbetec.DatabaseManager
         }
 
         /// <summary>
-        /// A current row at or past the end of tableStructure.Indexes, such as the grid's new-row
-        /// line or an empty list, leaves the list empty.
+        /// The index is found by the name in the current grid row, as Edit and Drop find it; a
+        /// current row past the grid's rows, such as an empty list, leaves the list empty.
         /// </summary>
         private void ShowParentIndexInfo()
         {
@@ -1294,10 +1300,10 @@ namespace Obbetec.DatabaseManager
             // Получаем текущий индекс.
             int currRowIndx = this.gridIndexes.CurrentCell.RowNumber;
             // Если текущего индекса нет, то выходим.
-            if (currRowIndx >= tableStructure.IndexesCount) return;
+            if (currRowIndx >= dataSet.Tables["indexes"].Rows.Count) return;
 
             // Получаем текущий индекс в виде объекта.
-            Index index = (tableStructure.Indexes[currRowIndx]) as Index;
+            Index index = tableStructure.FindIndex(dataSet.Tables["indexes"].Rows[currRowIndx]["name"].ToString());
 
             if (index.RefTableId != -1)
             {
@@ -1348,10 +1354,10 @@ namespace Obbetec.DatabaseManager
             // Получаем текущий индекс.
             int currRowIndx = this.gridIndexes.CurrentCell.RowNumber;
             // Если текущего индекса нет, то выходим.
-            if (currRowIndx >= tableStructure.IndexesCount) return;
+            if (currRowIndx >= dataSet.Tables["indexes"].Rows.Count) return;
 
             // Получаем текущий индекс в виде объекта.
-            Index index = (tableStructure.Indexes[currRowIndx]) as Index;
+            Index index = tableStructure.FindIndex(dataSet.Tables["indexes"].Rows[currRowIndx]["name"].ToString());
 
             long startTableId = -1;
             string sql = string.Format("select creation_stamp_id from system.systables where id = {0}",index.TableId);
@@ -1540,8 +1546,10 @@ namespace Obbetec.DatabaseManager
                     (MdiParent as MainForm).AppendTable(_table, oldTableName);
 
                     SetFormText();
-                    // The preview is cleared once the script has been applied.
+                    // The preview is cleared once the script has been applied; a stored name
+                    // other than the one typed regenerated it above and enabled Create again.
                     textSql.Document.Text = string.Empty;
+                    butCreate.Enabled = false;
                 }
 
                 // Reloading the structure from the server resets every Modified flag, so later

@@ -267,12 +267,14 @@ namespace ObbetecManager.Tests
 				TableForm form = s.Open("t");
 				DataTable columns = Grid(form, "columns");
 				columns.Rows[1]["name"] = "b2";
+				columns.Rows[2]["name"] = "c2"; // renamed, then deleted: c is dropped
 				columns.Rows[2].Delete();
 				columns.Rows.Add("d", "varchar", true, null, null, false);
 				AddIndex(form, "ix_new", Index.IndexTypes.Secondary, false, "a");
 				DropIndex(form, 2);
 				DropIndex(form, 1);
 				Assert.DoesNotContain("ix_new", Sql(form));
+				Assert.Contains("drop [c]\n", Sql(form));
 				Ui.Click(form, "butCreate_Click");
 				form.Close();
 
@@ -410,6 +412,8 @@ namespace ObbetecManager.Tests
 				Assert.True(int.Parse(Ui.Get<Label>(form, "laLeafPages").Text) > 0);
 				Assert.True(DateTime.Now - DateTime.Parse(Ui.Get<Label>(form, "laLastGenerated").Text) < TimeSpan.FromMinutes(1));
 				Ui.WaitFor(() => Ui.Get<Label>(form, "laInsertsNum").Text == "3");
+				s.Sql("drop table t"); // no counters left to sum
+				Ui.WaitFor(() => Ui.Get<Label>(form, "laInsertsNum").Text == "0");
 			}
 		}
 
@@ -434,7 +438,11 @@ namespace ObbetecManager.Tests
 			using (Session s = new Session())
 			{
 				s.Sql("create table t (a int)");
+				s.Sql("create table \"the user's table\" (a int)");
 				s.Refresh();
+				Table named = (Table)s.TableNode("the user's table").Tag;
+				named.UpdateStatistics();
+				s.Database.DropTable(named.Name);
 				Ui.Answer(DialogResult.Yes);
 				s.Menu(s.TableNode("t"), "DropTableContextMenuItem_Click");
 				Assert.Null(s.TableNode("t"));
