@@ -130,6 +130,15 @@ namespace Obbetec.DatabaseManager
 			procedureEditor.Select();
 		}
 
+		// The layout "use db" followed by "create procedure name" is what AnalyzeProcedureText
+		// parses back.
+		const string ProcedureTemplate =
+			"use {0}\n\n" +
+			"create procedure {2}\n" +
+			"begin\n\t--\n" +
+			"{1}\n\t--\n" +
+			"end\n";
+
 		private void CreateNewProcedureTemplate()
 		{
 			string procedureSql = "\t-- TODO: Add SQL statements";
@@ -141,15 +150,7 @@ namespace Obbetec.DatabaseManager
 				procedureName = procedure.ProcedureName;
 			}
 			
-			// The layout "use db" followed by "create procedure name" is what AnalyzeProcedureText
-			// parses back.
-			string procText = string.Format(
-				"use {0}\n\n" +
-				"create procedure {2}\n" +
-				"begin\n\t--\n" +
-				"{1}\n\t--\n" +
-				"end\n", database.DatabaseName, procedureSql, procedureName
-				);
+			string procText = string.Format(ProcedureTemplate, database.DatabaseName, procedureSql, procedureName);
 
 			procedureEditor.Document.Text = procText;
 		}
@@ -250,9 +251,8 @@ namespace Obbetec.DatabaseManager
 				if(procedure == null && oldProcedure != null)
 				{
 					database = oldProcedure.ProcedureDatabase;
-					procedure = database.CreateProcedure(oldProcedure.ProcedureName, string.Format(
-						"use {0}\n\ncreate procedure {1}\nbegin\n\t--\n{2}\n\t--\nend\n",
-						database.DatabaseName, oldProcedure.ProcedureName, oldProcedure.ProcedureSql));
+					procedure = database.CreateProcedure(oldProcedure.ProcedureName, string.Format(ProcedureTemplate,
+						database.DatabaseName, oldProcedure.ProcedureSql, oldProcedure.ProcedureName));
 					(this.MdiParent as MainForm).AppendProcedure(procedure);
 				}
 				string errorMessage = "Error creating procedure.\n" + ex.Message;

@@ -249,7 +249,7 @@ namespace Obbetec.DatabaseManager
         {
             if (this.serverExecutable == string.Empty)
             {
-                Invoke(new Action<bool, string>(SetFinishMessage), false, "Unknown path to the server executable.");
+                SetFinishMessage(false, "Unknown path to the server executable.");
                 return;
             }
             try
@@ -264,18 +264,24 @@ namespace Obbetec.DatabaseManager
                 string error = p.StandardError.ReadToEnd();
                 p.WaitForExit();
                 if (p.ExitCode == 0)
-                    Invoke(new Action<bool, string>(SetFinishMessage), true, string.Empty);
+                    SetFinishMessage(true, string.Empty);
                 else
-                    Invoke(new Action<bool, string>(SetFinishMessage), false, error);
+                    SetFinishMessage(false, error);
             }
             catch (Exception ex)
             {
-                Invoke(new Action<bool, string>(SetFinishMessage), false, ex.Message);
+                SetFinishMessage(false, ex.Message);
             }
         }
 
         private void SetFinishMessage(bool success, string message)
         {
+            // The worker thread sets the page on the form's own thread.
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool, string>(SetFinishMessage), success, message);
+                return;
+            }
             wizardSuccess = success;
             if (success)
             {

@@ -170,7 +170,7 @@ namespace Obbetec.DatabaseManager
             // aborts itself, so no process is started.
             if (this.serverExecutable == string.Empty) 
             {
-                Invoke(new Action<bool, string>(SetFinishMessage), false, "Unknown path to the server executable.");
+                SetFinishMessage(false,	"Unknown path to the server executable.");
                 theTask.Abort();
             }
 
@@ -197,7 +197,7 @@ namespace Obbetec.DatabaseManager
             }
             catch (Exception ex)
             {
-                Invoke(new Action<bool, string>(SetFinishMessage), false, ex.Message);
+                SetFinishMessage(false, ex.Message);
                 return;
             }
             string error = p.StandardError.ReadToEnd();
@@ -206,7 +206,7 @@ namespace Obbetec.DatabaseManager
             // in OnLoad; any other code puts the program's error output there as a failure.
             p.WaitForExit();
             if (p.ExitCode != 0)
-                Invoke(new Action<bool, string>(SetFinishMessage), false, error);
+                SetFinishMessage(false, error);
             p.Dispose();
         }
 
@@ -215,6 +215,12 @@ namespace Obbetec.DatabaseManager
         /// </summary>
         private void SetFinishMessage(bool success, string message)
         {
+            // The worker thread sets the page on the form's own thread.
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool, string>(SetFinishMessage), success, message);
+                return;
+            }
             if (success)
             {
                 wizardSuccess = true;
