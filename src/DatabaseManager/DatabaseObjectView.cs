@@ -51,16 +51,16 @@ namespace Obbetec.DatabaseManager
 		/// </summary>
 		private int GetDatabaseObjectImageIndex(DatabaseObjectTypes objectType)
 		{
-			if(objectType == DatabaseObjectTypes.Activity) return 6;
-			if(objectType == DatabaseObjectTypes.InstanceGroup) return 7;
-			if(objectType == DatabaseObjectTypes.SessionList) return 5;
-			if(objectType == DatabaseObjectTypes.Monitor) return 4;
-			if(objectType == DatabaseObjectTypes.Instance) return 2;
-			if(objectType == DatabaseObjectTypes.Procedure) return 8;
-			if(objectType == DatabaseObjectTypes.Table) return 9;
-			if(objectType == DatabaseObjectTypes.Server)  return 2;
-			if(objectType == DatabaseObjectTypes.Database) return 3;
-			return 0;
+			if(objectType == DatabaseObjectTypes.Activity) return MainForm.ActivityImageIndex;
+			if(objectType == DatabaseObjectTypes.InstanceGroup) return MainForm.ClusterImageIndex;
+			if(objectType == DatabaseObjectTypes.SessionList) return MainForm.SessionsImageIndex;
+			if(objectType == DatabaseObjectTypes.Monitor) return MainForm.MonitorImageIndex;
+			if(objectType == DatabaseObjectTypes.Instance) return MainForm.ServerImageIndex;
+			if(objectType == DatabaseObjectTypes.Procedure) return MainForm.ProcedureImageIndex;
+			if(objectType == DatabaseObjectTypes.Table) return MainForm.TableImageIndex;
+			if(objectType == DatabaseObjectTypes.Server)  return MainForm.ServerImageIndex;
+			if(objectType == DatabaseObjectTypes.Database) return MainForm.DatabaseImageIndex;
+			return MainForm.FolderClosedImageIndex;
 		}
 
 		private TreeNode FindObjectNode(TreeNodeCollection startNode, object obj, Type type) 

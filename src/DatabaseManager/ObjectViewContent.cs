@@ -198,10 +198,10 @@ namespace Obbetec.DatabaseManager
 		}
 
 		/// <summary>
-		/// Rebuilds the tree from the XML. Groups use image 0 and servers image 2. A missing
+		/// Rebuilds the tree from the XML. Groups use imageIndex and servers serverImageIndex. A missing
 		/// attribute or a non-numeric Index stops the rebuild with an exception.
 		/// </summary>
-		public void RefreshObjectView(MainForm form, TreeView treeView, int imageIndex, int imagServerIndex)
+		public void RefreshObjectView(MainForm form, TreeView treeView, int imageIndex, int serverImageIndex)
 		{
 			// Cleared first so that repeated refreshes do not duplicate nodes.
 			treeView.Nodes.Clear();
@@ -216,7 +216,7 @@ namespace Obbetec.DatabaseManager
 					int groupIndex = Convert.ToInt32(nodeList[i].Attributes["Index"].InnerText);
 					ServerGroup group = new ServerGroup(groupName, groupIndex);
 
-					TreeNode groupNode = new TreeNode(groupName, 0, 0);
+					TreeNode groupNode = new TreeNode(groupName, imageIndex, imageIndex);
 					groupNode.ContextMenu = form.serverGroupContextMenu;
 					groupNode.Tag = group;
 					treeView.Nodes.Add(groupNode);
@@ -234,8 +234,8 @@ namespace Obbetec.DatabaseManager
 						server.ServerId = serverId;
 						server.IpAddress = ipAddress;
 
-						TreeNode serverNode = new TreeNode(server.Label, 2, 2);
-						Globals.MakeServerObjectStructure(form, serverNode, 0);
+						TreeNode serverNode = new TreeNode(server.Label, serverImageIndex, serverImageIndex);
+						Globals.MakeServerObjectStructure(form, serverNode, MainForm.FolderClosedImageIndex);
 						serverNode.Tag = server;
 						serverNode.ContextMenu = form.serverContextMenu;
 						groupNode.Nodes.Add(serverNode);

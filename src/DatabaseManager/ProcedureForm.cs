@@ -22,7 +22,7 @@ namespace Obbetec.DatabaseManager
 		}
 
 		private System.Windows.Forms.Panel panelBottom;
-		private string syntaxFileSql = Application.StartupPath + @"\Syntax.SQL.xml";
+		private string syntaxFileSql = Globals.SqlSyntaxFileName;
 		private ActiproSoftware.SyntaxEditor.SyntaxEditor procedureEditor;
 		private System.Windows.Forms.Button btnCreate;
 		private System.ComponentModel.Container components = null;

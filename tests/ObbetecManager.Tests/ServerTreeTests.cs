@@ -277,7 +277,7 @@ namespace ObbetecManager.Tests
 			tables.Expand();
 			int openImage = tables.ImageIndex;
 			tables.Collapse();
-			Assert.Equal(new[] { 1, 0 }, new[] { openImage, tables.ImageIndex });
+			Assert.Equal(new[] { MainForm.FolderOpenImageIndex, MainForm.FolderClosedImageIndex }, new[] { openImage, tables.ImageIndex });
 
 			Answer(DialogResult.No);
 			Menu(database, "DropDatabaseContextMenuItem_Click");

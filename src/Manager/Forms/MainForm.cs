@@ -1593,7 +1593,7 @@ namespace Obbetec.Manager.Forms
 			{
 				// create new server node
 				TreeNode node = new TreeNode(form.ServerName, (int)ObjectViewImages.Server, (int)ObjectViewImages.Server);
-				Globals.MakeServerObjectStructure(this, node, 0);
+				Globals.MakeServerObjectStructure(this, node, FolderClosedImageIndex);
 				// add the new server node to the given group
 				serverGroupNode.Nodes.Add(node);
 				treeView.SelectedNode = node;
@@ -1699,7 +1699,7 @@ namespace Obbetec.Manager.Forms
 				{
 					// create new server node
 					TreeNode serverNode = new TreeNode(wizard.HostName, (int)ObjectViewImages.Server, (int)ObjectViewImages.Server);
-					Globals.MakeServerObjectStructure(this, serverNode, 0);
+					Globals.MakeServerObjectStructure(this, serverNode, FolderClosedImageIndex);
 					// add the new server node to the given group
 					serverGroupNode.Nodes.Add(serverNode);
 					treeView.SelectedNode = serverNode;
@@ -1791,16 +1791,16 @@ namespace Obbetec.Manager.Forms
 		// add a list of databases to the given server node
 		void RefreshDatabaseList(TreeNode serverNode)
 		{
-			TreeNode dbNode = null;
-			for(int index = 0; dbNode == null && index < serverNode.Nodes.Count; index++)
+			TreeNode dbGroup = null;
+			for(int index = 0; dbGroup == null && index < serverNode.Nodes.Count; index++)
 			{
 				if(serverNode.Nodes[index].Tag is DatabaseGroup)
-					dbNode = serverNode.Nodes[index];
+					dbGroup = serverNode.Nodes[index];
 			}
-			if(dbNode != null)
+			if(dbGroup != null)
 			{
 				// remove all child nodes
-				dbNode.Nodes.Clear();
+				dbGroup.Nodes.Clear();
 				Server server = serverNode.Tag as Server;
 				ArrayList databases = server.GetDatabaseList();
 				int imageIndex = (int)ObjectViewImages.Database;
@@ -1809,8 +1809,8 @@ namespace Obbetec.Manager.Forms
 					TreeNode node = new TreeNode(database.DatabaseName, imageIndex, imageIndex);
 					node.Tag = database;
 					node.ContextMenu = databaseContextMenu;
-					Globals.MakeDatabaseObjectStructure(this, node, 0);
-					dbNode.Nodes.Add(node);
+					Globals.MakeDatabaseObjectStructure(this, node, FolderClosedImageIndex);
+					dbGroup.Nodes.Add(node);
 				}
 			}
 		}
@@ -1826,11 +1826,11 @@ namespace Obbetec.Manager.Forms
 			int imageIndex = (int)ObjectViewImages.Database;
 			foreach(Database database in databases)
 			{
-				TreeNode tempNode = new TreeNode(database.DatabaseName, imageIndex, imageIndex);
-				tempNode.Tag = database;
-				tempNode.ContextMenu = databaseContextMenu;
-				Globals.MakeDatabaseObjectStructure(this, tempNode, 0);
-				node.Nodes.Add(tempNode);
+				TreeNode databaseNode = new TreeNode(database.DatabaseName, imageIndex, imageIndex);
+				databaseNode.Tag = database;
+				databaseNode.ContextMenu = databaseContextMenu;
+				Globals.MakeDatabaseObjectStructure(this, databaseNode, FolderClosedImageIndex);
+				node.Nodes.Add(databaseNode);
 			}
 			treeView.SelectedNode = node;
 			node.Expand();
@@ -1850,13 +1850,13 @@ namespace Obbetec.Manager.Forms
 					if(database != null)
 					{
 						int imageIndex = (int)ObjectViewImages.Database;
-						TreeNode tempNode = new TreeNode(form.DatabaseName, imageIndex, imageIndex);
-						tempNode.Tag = database;
-						tempNode.ContextMenu = databaseContextMenu;
-						Globals.MakeDatabaseObjectStructure(this, tempNode, 0);
-						node.Nodes.Add(tempNode);
-						treeView.SelectedNode = tempNode;
-						tempNode.Expand();
+						TreeNode databaseNode = new TreeNode(form.DatabaseName, imageIndex, imageIndex);
+						databaseNode.Tag = database;
+						databaseNode.ContextMenu = databaseContextMenu;
+						Globals.MakeDatabaseObjectStructure(this, databaseNode, FolderClosedImageIndex);
+						node.Nodes.Add(databaseNode);
+						treeView.SelectedNode = databaseNode;
+						databaseNode.Expand();
 					}
 				}
 				catch(System.Runtime.InteropServices.COMException e)
@@ -1889,7 +1889,7 @@ namespace Obbetec.Manager.Forms
 		{
 			if(IsFolderNode(ea.Node))
 			{
-				ea.Node.ImageIndex = 1;
+				ea.Node.ImageIndex = FolderOpenImageIndex;
 				ea.Node.SelectedImageIndex = ea.Node.ImageIndex;
 			}
 			else if(ea.Node.Tag is Server)
@@ -1915,7 +1915,7 @@ namespace Obbetec.Manager.Forms
 		{
 			if(IsFolderNode(ea.Node))
 			{
-				ea.Node.ImageIndex = 0;
+				ea.Node.ImageIndex = FolderClosedImageIndex;
 				ea.Node.SelectedImageIndex = ea.Node.ImageIndex;
 			}
 		}
@@ -1935,7 +1935,7 @@ namespace Obbetec.Manager.Forms
 			splitter.SplitPosition = privateSettings.SplitPosition;
 			// Groups and servers are loaded into the tree with image 0 for folders and the Server
 			// image for servers.
-			objectViewContent.RefreshObjectView(this, treeView, 0, (int)ObjectViewImages.Server);
+			objectViewContent.RefreshObjectView(this, treeView, ServerGroupImageIndex, (int)ObjectViewImages.Server);
 			if(treeView.Nodes.Count > 0)
 				treeView.SelectedNode = treeView.Nodes[0];
 		}
