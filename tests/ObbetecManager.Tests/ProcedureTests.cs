@@ -11,12 +11,12 @@ namespace ObbetecManager.Tests
 {
 	public class ProcedureTests
 	{
-		static Document Text(ProcedureForm form)
+		static Document EditorDocument(ProcedureForm form)
 		{
 			return Ui.Get<SyntaxEditor>(form, "procedureEditor").Document;
 		}
 
-		static ProcedureForm New(TableTests.Session s)
+		static ProcedureForm New(TableTests.TestDatabase s)
 		{
 			return s.Opened<ProcedureForm>(s.Folder(1), "CreateProcedureProcedureGroupContextMenuItem_Click");
 		}
@@ -24,33 +24,33 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void ProcedureFromTheTemplateIsCreatedOpenedAlteredOnlyWhenItParsesExecutedAndDropped()
 		{
-			using (TableTests.Session s = new TableTests.Session())
+			using (TableTests.TestDatabase s = new TableTests.TestDatabase())
 			{
 				s.Sql("create table log (a int)");
 				ProcedureForm form = New(s);
-				string text = Text(form).Text.Replace("-- TODO: Add procedure name", "p").Replace("-- TODO: Add SQL statements", "insert into log values (1);");
-				Text(form).Text = text;
+				string text = EditorDocument(form).Text.Replace("-- TODO: Add procedure name", "p").Replace("-- TODO: Add SQL statements", "insert into log values (1);");
+				EditorDocument(form).Text = text;
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
 				s.Refresh();
 				New(s); // a window of a procedure not made yet stays open meanwhile
 
 				form = s.Opened<ProcedureForm>(s.Folder(1).Nodes[0], "TreeView_DoubleClick");
-				Assert.Equal(text, Text(form).Text);
+				Assert.Equal(text, EditorDocument(form).Text);
 				string message = null;
-				Text(form).Text = text.Replace("create procedure", "make procedure");
+				EditorDocument(form).Text = text.Replace("create procedure", "make procedure");
 				Ui.Answer(DialogResult.OK, m => message = m);
 				Ui.Click(form, "btnCreate_Click");
 				Assert.Equal("Error parsing procedure text.", message);
 				Assert.Single(s.Database.GetProcedureList());
 				Assert.Single(s.Folder(1).Nodes);
-				Text(form).Text = text.Replace("log values (1)", "no_such_table values (5)");
+				EditorDocument(form).Text = text.Replace("log values (1)", "no_such_table values (5)");
 				Ui.Answer(DialogResult.OK, m => message = m);
 				Ui.Click(form, "btnCreate_Click"); // dropped, refused by the server, put back
 				Assert.StartsWith("Error creating procedure.\n", message);
 				Assert.Contains("values (1)", s.Database.GetProcedureList().Cast<Procedure>().Single().ProcedureSql);
 				Assert.Single(s.Folder(1).Nodes);
-				Text(form).Text = text.Replace("values (1)", "values (2)");
+				EditorDocument(form).Text = text.Replace("values (1)", "values (2)");
 				Ui.Click(form, "btnCreate_Click");
 				form.Close();
 
@@ -74,15 +74,15 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void UnparsableTextIsRefusedAndTheUntouchedTemplateGivesTheServersError()
 		{
-			using (TableTests.Session s = new TableTests.Session())
+			using (TableTests.TestDatabase s = new TableTests.TestDatabase())
 			{
 				ProcedureForm form = New(s);
-				string template = Text(form).Text;
+				string template = EditorDocument(form).Text;
 				List<string> messages = new List<string>();
-				Text(form).Text = "select 1";
+				EditorDocument(form).Text = "select 1";
 				Ui.Answer(DialogResult.OK, messages.Add);
 				Ui.Click(form, "btnCreate_Click");
-				Text(form).Text = template;
+				EditorDocument(form).Text = template;
 				Ui.Answer(DialogResult.OK, messages.Add);
 				Ui.Click(form, "btnCreate_Click");
 

@@ -21,12 +21,12 @@ namespace ObbetecManager.Tests
 		/// The main window with the test server connected and a new database in it, expanded;
 		/// the database is dropped when the returned object is disposed.
 		/// </summary>
-		internal class Session : IDisposable
+		internal class TestDatabase : IDisposable
 		{
 			public MainForm Main;
 			public TreeNode DatabaseNode;
 
-			public Session()
+			public TestDatabase()
 			{
 				Ui.InstallProgramFiles();
 				Main = StartTests.Start("<ObjectView><ServerGroup Name=\"G\" Index=\"0\"><Server HostName=\"localhost\" Port=\"" +
@@ -200,7 +200,7 @@ namespace ObbetecManager.Tests
 		}
 
 		/// <summary>Create Table on the Tables folder; fills the form as a user does and presses Create.</summary>
-		static TableForm CreateTable(Session s, string name, object[][] columns, Action<TableForm> indexes)
+		static TableForm CreateTable(TestDatabase s, string name, object[][] columns, Action<TableForm> indexes)
 		{
 			TableForm form = s.New();
 			Ui.Get<TextBox>(form, "editTableName").Text = name;
@@ -214,7 +214,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void TableMadeInTableFormOpensAgainWithItsColumnsIndexesAndRelations()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				CreateTable(s, "parent", new[] { new object[] { "id", "int", false, null, null, false } },
 					f => AddIndex(f, "pk_parent", Index.IndexTypes.PrimaryKey, true, "id")).Close();
@@ -251,7 +251,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void ApplyRenamesAddsAndDropsColumnsAndDropsALoadedIndex()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				CreateTable(s, "t", new[]
 				{
@@ -287,7 +287,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void IndexFormRefusesBlanksAndItsIndexGoesIntoTheSql()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				TableForm form = s.New();
 				Ui.Get<TextBox>(form, "editTableName").Text = "t";
@@ -334,7 +334,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void TheGridsShowTheFirstIndexAndColumnAndEditChangesAnAddedIndex()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table one (a int, constraint pk_one primary key (a))");
 				s.Refresh();
@@ -394,7 +394,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void UpdateStatisticsFillsRowsPagesAndDateAndTheCountersFollowTheTable()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table t (a int)");
 				s.Sql("insert into t values (1), (2), (3)");
@@ -420,7 +420,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void DoubleClickOnATableSelectsItInAQueryWindow()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table t (a int)");
 				s.Sql("insert into t values (1), (2)");
@@ -435,7 +435,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void DropTableDropsItOnTheServerAndInTheTree()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table t (a int)");
 				s.Sql("create table \"the user's table\" (a int)");
@@ -453,7 +453,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void GridsFillTheirWidthWhenTheWindowIsResized()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				TableForm form = s.New();
 				form.WindowState = FormWindowState.Normal;
@@ -461,13 +461,13 @@ namespace ObbetecManager.Tests
 				Application.DoEvents();
 				DataGrid[] grids = { Ui.Get<DataGrid>(form, "gridColumns"), Ui.Get<DataGrid>(form, "gridIndexes") };
 				Func<DataGrid, int> widths = g => g.TableStyles[0].GridColumnStyles.Cast<DataGridColumnStyle>().Sum(c => c.Width);
-				int[] columns = grids.Select(widths).ToArray(), clients = grids.Select(g => g.ClientSize.Width).ToArray();
+				int[] columnWidths = grids.Select(widths).ToArray(), clientWidths = grids.Select(g => g.ClientSize.Width).ToArray();
 				form.Width = 800;
 				Application.DoEvents();
 				for (int i = 0; i < grids.Length; i++)
 				{
-					Assert.True(grids[i].ClientSize.Width > clients[i]);
-					Assert.Equal(grids[i].ClientSize.Width - clients[i], widths(grids[i]) - columns[i]);
+					Assert.True(grids[i].ClientSize.Width > clientWidths[i]);
+					Assert.Equal(grids[i].ClientSize.Width - clientWidths[i], widths(grids[i]) - columnWidths[i]);
 				}
 			}
 		}
@@ -475,7 +475,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void ExportWritesTheRowsToACsvFileThatImportReadsIntoAnEmptyCopy()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table t (a int, b varchar)");
 				s.Sql("insert into t values (1, 'x'), (2, 'y')");
@@ -503,7 +503,7 @@ namespace ObbetecManager.Tests
 		[Fact]
 		public void TheServersErrorsAreShown()
 		{
-			using (Session s = new Session())
+			using (TestDatabase s = new TestDatabase())
 			{
 				s.Sql("create table t (a int)");
 				s.Refresh();

@@ -9,7 +9,7 @@ using Xunit;
 namespace ObbetecManager.Tests
 {
 	/// <summary>
-	/// Helpers for driving the program's forms from a test: the modal dialogs a job opens are
+	/// Helpers for driving the program's forms from a test: the modal dialogs an action opens are
 	/// answered from a timer on the test's own thread, inside the dialog's modal loop.
 	/// </summary>
 	static class Ui
