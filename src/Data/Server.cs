@@ -124,8 +124,8 @@ namespace Obbetec.Data
 			{
 				ArrayList instanceList = new ArrayList();
 
-				string str = ServerClass.BuildConnectionString(this.hostName, this.portNumber, this.instanceId, string.Empty);
-				ObbetecConnection connection = new ObbetecConnection(str);
+				ObbetecConnection connection = new ObbetecConnection(
+					ServerClass.BuildConnectionString(this.hostName, this.portNumber, this.instanceId, string.Empty));
 
 				try
 				{
@@ -144,7 +144,6 @@ namespace Obbetec.Data
 
 					string address;
 					int port;
-					string host1;
 					int id;
 					Server server;
 
@@ -152,9 +151,8 @@ namespace Obbetec.Data
 					{
 						ParseEndpoint(row[1].ToString(), out address, out port);
 
-						host1 = address;
 						id = Convert.ToInt32(row[0]);
-						server = new Server(host1 + ":" + port, host1, port, id);
+						server = new Server(address + ":" + port, address, port, id);
 						instanceList.Add(server);
 					}
 				}
@@ -217,8 +215,8 @@ namespace Obbetec.Data
 
 		private void ReadInstanceInfo()
 		{
-			string str = ServerClass.BuildConnectionString(this.hostName, this.portNumber, this.instanceId, string.Empty);
-			ObbetecConnection connection = new ObbetecConnection(str);
+			ObbetecConnection connection = new ObbetecConnection(
+				ServerClass.BuildConnectionString(this.hostName, this.portNumber, this.instanceId, string.Empty));
 
 			try
 			{

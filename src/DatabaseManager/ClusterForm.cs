@@ -40,10 +40,9 @@ namespace Obbetec.DatabaseManager
 			currentInstance = s.MyInstance;
 			clusterServers = s.ClusterInstances;
 			this.knownServers = new ArrayList();
-			foreach(Server tmp in knownServers)
+			foreach(Server knownServer in knownServers)
 			{
-				Obbetec.Data.Server s2 = new Obbetec.Data.Server(tmp.Label, tmp.HostName, tmp.PortNumber);
-				this.knownServers.Add(s2);
+				this.knownServers.Add(new Obbetec.Data.Server(knownServer.Label, knownServer.HostName, knownServer.PortNumber));
 			}
 
 			// setup form properties
@@ -301,30 +300,30 @@ namespace Obbetec.DatabaseManager
 		/// </summary>
 		private void buttonAlter_Click(object sender, System.EventArgs e)
 		{
-			string validateStatement = string.Empty;
+			string alterStatement = string.Empty;
 			foreach(Obbetec.Data.Server server in clusterServers)
 			{
 				if(clusterServersList.Items.IndexOf(server) == -1)
 				{
-					if(validateStatement != string.Empty)
-						validateStatement += ", ";
-					validateStatement = string.Format("{0} drop instance {1}", validateStatement, server.InstanceId);
+					if(alterStatement != string.Empty)
+						alterStatement += ", ";
+					alterStatement = string.Format("{0} drop instance {1}", alterStatement, server.InstanceId);
 				}
 			}
 			foreach(Obbetec.Data.Server server in clusterServersList.Items)
 			{
 				if(clusterServers.IndexOf(server) == -1)
 				{
-					if(validateStatement != string.Empty)
-						validateStatement += ", ";
-					validateStatement = string.Format("{0} add endpoint '{1}'", validateStatement, server.MyEndpoint);
+					if(alterStatement != string.Empty)
+						alterStatement += ", ";
+					alterStatement = string.Format("{0} add endpoint '{1}'", alterStatement, server.MyEndpoint);
 				}
 			}
 
-			if(validateStatement != string.Empty)
+			if(alterStatement != string.Empty)
 			{
-				validateStatement = string.Format("alter cluster ({0})", validateStatement);
-				ExecuteAlterClusterStatement(cluster.Server, validateStatement, currentInstance);
+				alterStatement = string.Format("alter cluster ({0})", alterStatement);
+				ExecuteAlterClusterStatement(cluster.Server, alterStatement, currentInstance);
 			}
 			else
 				DialogResult = DialogResult.OK;

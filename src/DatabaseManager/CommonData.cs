@@ -86,7 +86,7 @@ namespace Obbetec.DatabaseManager
 		public string GetCreateSql(string tableName)
 		{
 			string columnsSql = "";
-			string comment;
+			string clause;
 
 			foreach(Column column in columns)
 			{
@@ -112,11 +112,11 @@ namespace Obbetec.DatabaseManager
 				if(ct == "varchar")
 					ct = ct + "(0)";
 
-				comment = string.Format("{0} {1}{2}{3}{4}{5}", column.ColumnName, ct, nn, defaultValue, comments, part);
+				clause = string.Format("{0} {1}{2}{3}{4}{5}", column.ColumnName, ct, nn, defaultValue, comments, part);
 				
 				if(columnsSql.Length > 0)
 					columnsSql = columnsSql + ",\n";
-				columnsSql = columnsSql + comment;
+				columnsSql = columnsSql + clause;
 			}
 
 			string indexesSql = "";
@@ -148,14 +148,13 @@ namespace Obbetec.DatabaseManager
 					kind = " foreign key";
 				}
 
-				comment = string.Format("constraint {0}{1} ({2})", index.IndexName, kind, index.Columns);
+				clause = string.Format("constraint {0}{1} ({2})", index.IndexName, kind, index.Columns);
 				if(index.IndexType == Index.IndexTypes.ForeignKey)
-					comment = string.Format("{0} references {1} ({2})", comment, index.ReferenceTable, index.ReferenceTableColumns);
-				indexesSql = indexesSql + comment;
+					clause = string.Format("{0} references {1} ({2})", clause, index.ReferenceTable, index.ReferenceTableColumns);
+				indexesSql = indexesSql + clause;
 			}
 
-			string sql = String.Format("create table {0} (\n{1}{2}\n)", tableName, columnsSql, indexesSql);
-			return sql;
+			return String.Format("create table {0} (\n{1}{2}\n)", tableName, columnsSql, indexesSql);
 		}
 
 		/// <summary>
@@ -172,7 +171,7 @@ namespace Obbetec.DatabaseManager
 			string dropIdx = string.Empty;
 			string addIdx = string.Empty;
 
-			string comment;
+			string clause;
 			string ct;
 
 			foreach(Column column in columns)
@@ -182,18 +181,18 @@ namespace Obbetec.DatabaseManager
 					ct = column.ColumnType;
 					if(ct == "varchar")
 						ct = ct + "(0)";
-					comment = string.Format("add [{0}] {1}", column.ColumnName, ct);
+					clause = string.Format("add [{0}] {1}", column.ColumnName, ct);
 					if(!column.ColumnNullable)
-						comment += " not null";
+						clause += " not null";
 					if(column.ColumnDefaultValue != string.Empty)
-						comment = string.Format("{0} default '{1}'", comment, column.ColumnDefaultValue.Replace("'", "''"));
+						clause = string.Format("{0} default '{1}'", clause, column.ColumnDefaultValue.Replace("'", "''"));
 					if(column.ColumnComment != string.Empty)
-						comment = string.Format("{0} comment '{1}'", comment, column.ColumnComment.Replace("'", "''"));
+						clause = string.Format("{0} comment '{1}'", clause, column.ColumnComment.Replace("'", "''"));
 					if(column.ColumnPartition)
-						comment += " partition";
+						clause += " partition";
 					if(add != string.Empty)
 						add += ",\n";
-					add += comment;
+					add += clause;
 				}
 				else if(column.Modified == Column.ModifiedFlags.Deleted)
 				{
@@ -208,20 +207,20 @@ namespace Obbetec.DatabaseManager
 						ct = ct + "(0)";
 					// Modified columns are addressed by OriginalName. The current ColumnName
 					// appears only in the rename clause.
-					comment = string.Format("alter column [{0}] {1}", column.OriginalName, ct);
+					clause = string.Format("alter column [{0}] {1}", column.OriginalName, ct);
 					if(!column.ColumnNullable)
-						comment += " not null";
+						clause += " not null";
 					if(column.ColumnDefaultValue != string.Empty)
-						comment = string.Format("{0} default '{1}'", comment, column.ColumnDefaultValue.Replace("'", "''"));
+						clause = string.Format("{0} default '{1}'", clause, column.ColumnDefaultValue.Replace("'", "''"));
 					if(column.ColumnComment != string.Empty)
-						comment = string.Format("{0} comment '{1}'", comment, column.ColumnComment.Replace("'", "''"));
+						clause = string.Format("{0} comment '{1}'", clause, column.ColumnComment.Replace("'", "''"));
 					if(column.ColumnPartition)
-						comment += " partition";
+						clause += " partition";
 					if(column.IsRenamed)
-						comment += string.Format(" rename to [{0}]", column.ColumnName);
+						clause += string.Format(" rename to [{0}]", column.ColumnName);
 					if(modify != string.Empty)
 						modify += ",\n";
-					modify += comment;
+					modify += clause;
 				}
 			}
 
@@ -229,7 +228,7 @@ namespace Obbetec.DatabaseManager
 			{
 				if(index.Modification == Index.ModificationFlags.Added)
 				{
-					comment = string.Empty;
+					clause = string.Empty;
 					string kind = string.Empty;
 					if(index.IndexType == Index.IndexTypes.PrimaryKey)
 					{
@@ -246,12 +245,12 @@ namespace Obbetec.DatabaseManager
 					{
 						kind = " foreign key";
 					}
-					comment = string.Format("add constraint {0}{1} ({2})", index.IndexName, kind, index.Columns);
+					clause = string.Format("add constraint {0}{1} ({2})", index.IndexName, kind, index.Columns);
 					if(index.IndexType == Index.IndexTypes.ForeignKey)
-						comment = string.Format("{0} references {1} ({2})", comment, index.ReferenceTable, index.ReferenceTableColumns);
+						clause = string.Format("{0} references {1} ({2})", clause, index.ReferenceTable, index.ReferenceTableColumns);
 					if(addIdx != string.Empty)
 						addIdx += ",\n";
-					addIdx += comment;
+					addIdx += clause;
 				}
 				else if(index.Modification == Index.ModificationFlags.Dropped)
 				{

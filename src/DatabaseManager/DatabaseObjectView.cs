@@ -63,33 +63,33 @@ namespace Obbetec.DatabaseManager
 			return MainForm.FolderClosedImageIndex;
 		}
 
-		private TreeNode FindObjectNode(TreeNodeCollection startNode, object obj, Type type) 
+		private TreeNode FindObjectNode(TreeNodeCollection nodes, object obj, Type type) 
 		{
 			// Given the root-level collection, the search moves down to the first root's children
 			// and ignores other roots.
-			if ((startNode.Count > 0) && (startNode[0].Parent == null))
-				startNode = startNode[0].Nodes;
+			if ((nodes.Count > 0) && (nodes[0].Parent == null))
+				nodes = nodes[0].Nodes;
 
 			TreeNode node = null;
 			// Depth-first search that stops at the first match. With obj null, the first node
 			// whose Tag type equals the given type wins. Every visited node must have a Tag, or
 			// GetType throws.
-			for(int i = 0; (node == null) && (i < startNode.Count); i++)
+			for(int i = 0; (node == null) && (i < nodes.Count); i++)
 			{
 				// Types are compared exactly, so a Tag of a subclass does not match.
-				if ((startNode[i].Tag.GetType() == type) && (obj != null) && (startNode[i].Tag.Equals(obj)) || 
-					(obj == null) && (startNode[i].Tag.GetType() == type))
-					node = startNode[i];
+				if ((nodes[i].Tag.GetType() == type) && (obj != null) && (nodes[i].Tag.Equals(obj)) || 
+					(obj == null) && (nodes[i].Tag.GetType() == type))
+					node = nodes[i];
 				else
-					node = FindObjectNode(startNode[i].Nodes, obj, type);
+					node = FindObjectNode(nodes[i].Nodes, obj, type);
 			}
 
 			return node;
 		}
 
-		private TreeNode FindFirstNodeOfType (TreeNodeCollection startNode, Type type)
+		private TreeNode FindFirstNodeOfType (TreeNodeCollection nodes, Type type)
 		{
-			return FindObjectNode(startNode, null, type);
+			return FindObjectNode(nodes, null, type);
 		}
 
 		/// <summary>

@@ -127,40 +127,37 @@ namespace Obbetec.DatabaseManager
 			// Columns is cleared first, so if a lookup throws, it holds only the names resolved so
 			// far.
 			columns = string.Empty;
-			ObbetecConnection conn1 = new ObbetecConnection(
+			ObbetecConnection connection = new ObbetecConnection(
                 ServerClass.BuildConnectionString(hostName, portNumber, instanceID, string.Empty));
 			
 			try
 			{
-				conn1.Open();
+				connection.Open();
 
-				ObbetecCommand clmd1 = conn1.CreateCommand();
+				ObbetecCommand command = connection.CreateCommand();
 
-				string delimiter = "|";
-				char[] splitter = delimiter.ToCharArray();
-				string[] tmp = keys.Split(splitter);
-				int tmpNum = tmp.Length-1;
+				string[] keyIds = keys.Split('|');
+				int maxIds = keyIds.Length-1;
 
 				string tmpKeys = "";
 				int i = 0;
 
-				foreach(string cl in tmp)
+				foreach(string columnId in keyIds)
 				{
-					if(cl.Length > 0)
+					if(columnId.Length > 0)
 					{
 						// At most Length-1 non-empty ids are resolved. For example, "3|5|" splits
 						// into three parts, and ids 3 and 5 are looked up.
-						if(tmpNum == -1 || ( i < tmpNum))
+						if(maxIds == -1 || ( i < maxIds))
 						{
 							if(tmpKeys.Length > 0)
 								tmpKeys += ",";
-							tmpKeys += cl;
+							tmpKeys += columnId;
 
-							string sSql1 = string.Format("select name from system.syscolumns where table_id = {0} and id = {1}", tableId, cl);
-							clmd1.CommandText = sSql1;
+							command.CommandText = string.Format("select name from system.syscolumns where table_id = {0} and id = {1}", tableId, columnId);
 							if(this.columns != string.Empty )
 								this.columns += ","; 
-							this.columns += clmd1.ExecuteScalar().ToString();
+							this.columns += command.ExecuteScalar().ToString();
 
 							i++;
 						}
@@ -174,7 +171,7 @@ namespace Obbetec.DatabaseManager
 			finally
 			{
 				// The connection is closed whether or not a lookup fails.
-				conn1.Close();
+				connection.Close();
 			}
 		}
 

@@ -150,9 +150,7 @@ namespace Obbetec.DatabaseManager
 				procedureName = procedure.ProcedureName;
 			}
 			
-			string procText = string.Format(ProcedureTemplate, database.DatabaseName, procedureSql, procedureName);
-
-			procedureEditor.Document.Text = procText;
+			procedureEditor.Document.Text = string.Format(ProcedureTemplate, database.DatabaseName, procedureSql, procedureName);
 		}
 
 		private void procedureEditor_DocumentTextChanged(object sender, ActiproSoftware.SyntaxEditor.DocumentModificationEventArgs e)
@@ -171,10 +169,7 @@ namespace Obbetec.DatabaseManager
 			databaseName = "";
 			procedureName = "";
 
-			string textDelimitors = " (\n\t";
-			char[] c = textDelimitors.ToCharArray();
-
-			string[] words = text.Split(c);
+			string[] words = text.Split(" (\n\t".ToCharArray());
 
 			int i = 0;
 			for(; procedureName == "" && i < words.Length; i++ )

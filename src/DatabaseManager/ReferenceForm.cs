@@ -318,9 +318,7 @@ namespace Obbetec.DatabaseManager
 				// Set this after SelectedTable, because loading a table clears both lists. Empty
 				// segments from doubled or trailing commas are skipped. A column missing from the
 				// available list is still added as selected.
-				string txt = ",";
-				char[] delimiter = txt.ToCharArray();
-				string[] columns = value.Split( delimiter );
+				string[] columns = value.Split( ',' );
 				foreach( string column in columns )
 				{
 					if( column != string.Empty )

@@ -177,12 +177,12 @@ namespace Obbetec.DatabaseManager
             // The instance is chosen by server.ServerId, and the other two options are fixed. With
             // ServerId 3 the arguments are "-startup/instance=3 -startup/console=1
             // -startup/mode=2".
-            string instanceId = string.Format("-startup/instance={0}", server.ServerId);
+            string instanceFlag = string.Format("-startup/instance={0}", server.ServerId);
             
             string console = string.Format("-startup/console=1");
             
             string modeFlag = string.Format("-startup/mode=2");
-            string paramsString = string.Format("{0} {1} {2}", instanceId, console, modeFlag);
+            string paramsString = string.Format("{0} {1} {2}", instanceFlag, console, modeFlag);
 
             Process p = new Process();
             ProcessStartInfo ps = new ProcessStartInfo(this.serverExecutable, paramsString);

@@ -579,8 +579,7 @@ namespace Obbetec.DatabaseManager
                 _sessions.RefreshSessionList(runningStates);
     			lvSessions.BeginUpdate();
     			lvSessions.Items.Clear();
-    			ArrayList  list = _sessions.Sessions;
-    			foreach(Session info in list)
+    			foreach(Session info in _sessions.Sessions)
     			{
                     ListViewItem   item = new ListViewItem(info.ID);
                     // Subitem colors are ignored unless this is false.
@@ -658,8 +657,7 @@ namespace Obbetec.DatabaseManager
                     // before.
                     if (info != null)
                     {
-                        Session.SessionInformation si = info.SessionInfo();
-                        UpdateDetailsView(si);
+                        UpdateDetailsView(info.SessionInfo());
                     }
                 }
                 else

@@ -161,8 +161,7 @@ namespace Obbetec.DatabaseManager
                 DataTable tableColumns = dataSet.Tables["columns"];
                 // Loaded with the grid unbound, as the indexes are in SetupIndexesGrid.
                 gridColumns.DataSource = null;
-                var tsColumns = tableStructure.Columns;
-                foreach (Column column in tsColumns)
+                foreach (Column column in tableStructure.Columns)
                 {
                     // Rows are filled before the DataTable handlers are attached further down.
                     // Otherwise each loaded column would be added to tableStructure again as Added
@@ -255,8 +254,7 @@ namespace Obbetec.DatabaseManager
         private void LoadIndexesTable()
         {
             DataTable tableIndexes = dataSet.Tables["indexes"];
-            ArrayList tsIndexes = tableStructure.Indexes;
-            foreach (Index index in tsIndexes)
+            foreach (Index index in tableStructure.Indexes)
             {
                 DataRow row = tableIndexes.NewRow();
                 row["id"] = index.Id;
@@ -1307,8 +1305,7 @@ namespace Obbetec.DatabaseManager
 
             if (index.RefTableId != -1)
             {
-                char[] discrim = new char[]{'|'};
-                string []arr = index.Keys.Split(discrim);
+                string []arr = index.Keys.Split('|');
                 // This counts a trailing '|', so "3|5|" splits into three pieces and maxCol is 2.
                 // The referenced key is cut to the same number of columns as this index.
                 int maxCol = arr.Length-1;
@@ -1463,14 +1460,14 @@ namespace Obbetec.DatabaseManager
         {
             if (!_table.IsNew)
             {
-                int aprox_rows_num = 0;
+                int approx_rows_num = 0;
                 int leaf_pages_num = 0;
                 DateTime last_generated = DateTime.Now;
 
                 try
                 {
-                    _table.GetStatistics(ref aprox_rows_num, ref leaf_pages_num, ref last_generated);
-                    this.UpdateTableStatistics(aprox_rows_num.ToString(), leaf_pages_num.ToString(), last_generated.ToString());
+                    _table.GetStatistics(ref approx_rows_num, ref leaf_pages_num, ref last_generated);
+                    this.UpdateTableStatistics(approx_rows_num.ToString(), leaf_pages_num.ToString(), last_generated.ToString());
                 }
                 catch(COMException comexc)
                 {
@@ -1611,9 +1608,8 @@ namespace Obbetec.DatabaseManager
         private void butCreateIndex_Click(object sender, System.EventArgs e)
         {
             IndexForm form = new IndexForm(_table.Database);
-            ArrayList al = tableStructure.Columns;
 			string availCols = string.Empty;
-            foreach (Column col in al)
+            foreach (Column col in tableStructure.Columns)
             {
 				if (availCols != string.Empty) availCols += ",";
 				availCols += col.ColumnName;
@@ -1674,9 +1670,8 @@ namespace Obbetec.DatabaseManager
                 form.IndexType   = index.IndexType;
                 form.Unique      = index.Unique;
 
-                ArrayList al = tableStructure.Columns;
                 string availCols = string.Empty;
-                foreach (Column col in al)
+                foreach (Column col in tableStructure.Columns)
                 {
                     if (availCols != string.Empty) availCols += ",";
                     availCols += col.ColumnName;

@@ -48,8 +48,7 @@ namespace Obbetec.Manager.Controls
 			try
 			{
 				// The combo box text is stored, not the selected item object.
-				string strBoolValue = comboBox.Text;
-				this.SetColumnValueAtRow(dataSource, rowNum, strBoolValue);
+				this.SetColumnValueAtRow(dataSource, rowNum, comboBox.Text);
 			}
 			catch(Exception)
 			{

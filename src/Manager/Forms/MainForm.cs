@@ -1012,9 +1012,9 @@ namespace Obbetec.Manager.Forms
 					// clear all child nodes
 					procGroup.Nodes.Clear();
 					Database database = node.Tag as Database;
-					ArrayList tables = database.GetProcedureList();
+					ArrayList procedures = database.GetProcedureList();
 					int iconIndex = ProcedureImageIndex;
-					foreach(Procedure procedure in tables)
+					foreach(Procedure procedure in procedures)
 					{
 						// create procedure node
 						TreeNode newNode = new TreeNode(procedure.ProcedureName, iconIndex, iconIndex);
@@ -1106,9 +1106,8 @@ namespace Obbetec.Manager.Forms
 			catch(Exception exception)
 			{
 				// For example, host "db1" with the message "refused" is shown as "db1 (refused)".
-				string text = string.Format("{0} ({1})", server.HostName, exception.Message);
 				// change displayed text for server
-				node.Text = text;
+				node.Text = string.Format("{0} ({1})", server.HostName, exception.Message);
 				// change node color to indicate no connection
 				node.ForeColor = Color.Red;	  
 				success = false;
@@ -1737,13 +1736,13 @@ namespace Obbetec.Manager.Forms
 					{
 						// remove from tree view
 						int index = node.Index;
-						TreeNode serverGroup = node.Parent;
+						TreeNode serverGroupNode = node.Parent;
 						objectViewContent.RemoveServer(server);
 						node.Remove();
 						// reset all other server indices in group
-						for(int ndx = index; ndx < serverGroup.Nodes.Count; ndx++)
+						for(int ndx = index; ndx < serverGroupNode.Nodes.Count; ndx++)
 						{
-							Server s = serverGroup.Nodes[ndx].Tag as Server;
+							Server s = serverGroupNode.Nodes[ndx].Tag as Server;
 							s.ServerIndex = ndx;
 						}
 					}

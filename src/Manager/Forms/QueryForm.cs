@@ -211,10 +211,8 @@ namespace Obbetec.Manager.Forms
 
         private string BuildConnectionString()
         {
-            StringBuilder buffer = new StringBuilder(
-                String.Format("Data Source={0}; Port={1}; Instance={2}",
-                serverName, serverPort, instance));
-            return buffer.ToString();
+            return String.Format("Data Source={0}; Port={1}; Instance={2}",
+                serverName, serverPort, instance);
         }
 
         private string GetCommandText()

@@ -36,8 +36,8 @@ namespace Obbetec.Manager.Forms
 		{
 			get
 			{
-				// Convert.ToInt32 throws on non-numeric or out-of-range text, which OK refuses. Blank
-				// text is replaced with the default.
+				// Convert.ToInt32 throws on non-numeric or out-of-range text, which OK refuses. OK
+				// also puts the default in place of blank text.
 				return Convert.ToInt32( editPort.Text );
 			}
 		}
